@@ -1,0 +1,7 @@
+/// <summary>
+/// A single Animate entry point, with no arguments or result.
+/// </summary>
+public interface IAddinionalAnimator
+{
+	void Animate();
+}
