@@ -1,9 +1,7 @@
 using Assets.Scripts;
 using Assets.Scripts.GameObjects;
-using Assets.Scripts.PathCreation.Examples;
 using Assets.Scripts.Repository;
 using Assets.Scripts.UI;
-using Assets.Scripts.Utils;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AI;
@@ -34,7 +32,7 @@ public class Boss : MonoBehaviour, ITarget
     {
         ActionType = ActionType.Attack;
         InitHealth();
-        _gameScope = GameScope.GetInstance();
+        _gameScope = (GameScope)GameScope.GetInstance();
         _animator = GetComponent(typeof(Animator)) as Animator;
         _healthBarDrawer = new HealthBarDrawer();
         _currentPosition = transform.position;

@@ -1,5 +1,3 @@
-using Assets.Scripts.Graph;
-using Assets.Scripts.Sound;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Repository;
 using Assets.Scripts.UnitUpgradeStrategies.UnitUpgradeStrategies;
-using SaveModel;
+using static SaveModel;
 using UnityEngine;
 
 /// <summary>

@@ -31,6 +31,14 @@ public class HealthUpgradeStrategy : UnitUpgradeStrategyBase
         IncreasePrice(unit);
     }
 
+    /// <summary>
+    /// No level cap, as the summary says.
+    /// </summary>
+    public override bool IsMaxLevel(Unit unit)
+    {
+        return false;
+    }
+
     public override int GetStarPrice(Unit unit)
     {
         return 0;

@@ -1,6 +1,5 @@
 using System;
 using Assets.Scripts;
-using Assets.Scripts.Multiplaer;
 using Assets.Scripts.UI;
 using UnityEngine;
 using UnityEngine.UI;

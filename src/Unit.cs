@@ -68,7 +68,7 @@ public class Unit : MonoBehaviour, ITarget
 
     [Space(10)]
     public GameObject WindStartPoint;
-    public ParticleSystem ParticleEffect;
+    public UnityEngine.ParticleSystem ParticleEffect;
 
     #endregion
 
@@ -146,7 +146,7 @@ public class Unit : MonoBehaviour, ITarget
     public AudioClip[] KickAudios;
 
     [HideInInspector]
-    public ParticleSystem ParticleEffectInstance;
+    public UnityEngine.ParticleSystem ParticleEffectInstance;
     [HideInInspector] public Renderer ParticleEffectInstanceRenderer;
 
     [HideInInspector]
@@ -1280,7 +1280,7 @@ public class Unit : MonoBehaviour, ITarget
             ActionType = actionType;
             // Two strike variants are chosen at random only in simple fights; other modes always
             // use 1 so that shared runs play the same.
-            int animationVariant = StaticParams.FightMode == FightMode.SimpleFight
+            int animationVariant = StaticParams.FightMode == FightMode.SingleSimple
                 ? Random.Range(1, 3)
                 : 1;
 

@@ -587,7 +587,7 @@ namespace Assets.Scripts
                 }
                 var endPanel = Instantiate(EndGamePanel);
                 endPanel.transform.SetParent(Canvas.transform, false);
-                endPanel.GetComponent<EndGamePanelController>().SetTexts(isVictory, _resultScore.KillScore, _resultScore.PerfectVictoryScore, 
+                endPanel.GetComponent<MultiplaerEndGamePanelController>().SetTexts(isVictory, _resultScore.KillScore, _resultScore.PerfectVictoryScore, 
                         _resultScore.LevelBonusScore, StaticParams.SelectedSide, _resultScore.StarsCount, delta);
                 Social.ReportScore(_resultScore.KillScore, Leaderboards.GetHighScore(), (bool valueSend) => { });
 

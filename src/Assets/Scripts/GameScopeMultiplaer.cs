@@ -197,7 +197,7 @@ namespace Assets.Scripts
             scoreIncreaseUpgradeStrategy.InitCurrentValue();
             // The coin cap comes from the score-increase upgrade level and is looked up in
             // MaxMoneyByLevel, so that array must have an entry for every reachable level.
-            _maxMoneyValue = (float)scoreIncreaseUpgradeStrategy.GetMaxMoneyValue(MaxMoneyByLevel);
+            _maxMoneyValue = scoreIncreaseUpgradeStrategy.GetMaxMoneyValue(MaxMoneyByLevel);
             //Сколько очков вы получаете за каждый тик
             ScoreByPotatoBag = 
                 UI.Upgrade.BuyPotatnoButton.PotatoBagCountByLevel[Repository.Repository.GetScoreIncreaseLevel()];
@@ -476,7 +476,7 @@ namespace Assets.Scripts
                     Instantiate(EndGamePanel);
 
                 endPanel.transform.SetParent(Canvas.transform, false);
-                endPanel.GetComponent<EndGamePanelController>()
+                endPanel.GetComponent<MultiplaerEndGamePanelController>()
                     .SetTexts(
                         isVictory, _resultScore.KillScore, _resultScore.PerfectVictoryScore, 
                         _resultScore.LevelBonusScore, StaticParams.SelectedSide, 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Assets.Scripts.Repository;
-using SaveModel;
+using static SaveModel;
 
 namespace Assets.Scripts
 {

@@ -4,8 +4,6 @@ using UnityEngine;
 using System.Linq;
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.Players;
-using Assets.Scripts.Managers;
 
 namespace Assets.Scripts.Repository
 {

@@ -12,8 +12,8 @@ namespace Assets.Scripts.UI
 	{
 		public Image BackgroundImage;
 		public float CooldownTime;
-		public ParticleSystem[] VFXs;
-		ParticleSystem vfxInstance;
+		public UnityEngine.ParticleSystem[] VFXs;
+		UnityEngine.ParticleSystem vfxInstance;
 		public int Level;
 		public GameObject AreaSelector;
 		public Image BlockImage;

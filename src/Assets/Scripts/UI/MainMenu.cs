@@ -42,6 +42,10 @@ namespace Assets.Scripts.UI
 		Undefined = 0,
 		Min = 1,
 		Mediom = 2,
-		Max = 3
+		Max = 3,
+		/// <summary>
+		/// The boss fight on the frontier level: a win there saves and pays the full stars, as Max.
+		/// </summary>
+		Boss = 3
 	}
 }

@@ -424,7 +424,7 @@ namespace Assets.Scripts.UI
     /// One static AsyncOperation is shared by StartBattleAsync and AllowSceneActivation. Only one
     /// load can be pending at a time.
     /// </summary>
-    public class MenuHelper
+    public static class MenuHelper
     {
         private static AsyncOperation _async;
         public static IEnumerator StartBattleAsync(Action action)
@@ -457,14 +457,24 @@ namespace Assets.Scripts.UI
         /// Rounds to 2 decimals inside a rich-text color tag. For example, 1.2345 with prefix "+"
         /// gives "&lt;color=green&gt;+1.23&lt;/color&gt;".
         /// </summary>
-        public static string GetGreenText(float value, string prefix = "", string postfix = "")
+        public static string GetGreenText(this float value, string prefix = "", string postfix = "")
         {
             return "<color=green>" + prefix + Math.Round(value, 2) + postfix + "</color>";
         }
 
-        public static string GetColorText(float value, string prefix = "", string postfix = "", string color = "green")
+        public static string GetColorText(this float value, string prefix = "", string postfix = "", string color = "green")
         {
             return $"<color={color}>" + prefix + Math.Round(value, 2) + postfix + "</color>";
+        }
+
+        public static string GetGreenText(this int value, string prefix = "", string postfix = "")
+        {
+            return "<color=green>" + prefix + value + postfix + "</color>";
+        }
+
+        public static string GetColorText(this int value, string prefix = "", string postfix = "", string color = "green")
+        {
+            return $"<color={color}>" + prefix + value + postfix + "</color>";
         }
 
         public static void StartBattle()

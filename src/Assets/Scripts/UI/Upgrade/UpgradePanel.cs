@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Assets.Scripts.GameObjects;
 using Assets.Scripts.UnitUpgradeStrategies.UnitUpgradeStrategies;
-using Assets.Scripts.UI.Upgrade.UnitUpgradeStrategies;
 using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Repository;

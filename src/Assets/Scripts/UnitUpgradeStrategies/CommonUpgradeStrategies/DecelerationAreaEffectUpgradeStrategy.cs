@@ -42,6 +42,19 @@ namespace Assets.Scripts.UnitUpgradeStrategies.CommonUpgradeStrategies
             return Repository.GetDecelerationAreaEffectLevel();
         }
 
+        /// <summary>
+        /// The speed factor inside the zone at the saved level; 1 at level 0.
+        /// </summary>
+        public override float GetCurrentValue()
+        {
+            return StaticParams.DeacelerationAreaEffectParams.Values[this.GetCurrentLevel()];
+        }
+
+        public override float GetNextValue()
+        {
+            return StaticParams.DeacelerationAreaEffectParams.Values[this.GetCurrentLevel() + 1];
+        }
+
         public override int GetAttackCount(int? level = null)
         {
             return GetAttackCount_Statick(level);            

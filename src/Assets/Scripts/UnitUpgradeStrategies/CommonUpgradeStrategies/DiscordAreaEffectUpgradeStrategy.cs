@@ -38,6 +38,19 @@ namespace Assets.Scripts.UnitUpgradeStrategies.CommonUpgradeStrategies
             return Repository.GetDiscordAreaEffectLevel();
         }
 
+        /// <summary>
+        /// Discord has no strength table, so its value is the width of the zone at the saved level.
+        /// </summary>
+        public override float GetCurrentValue()
+        {
+            return StaticParams.DiscordAreaEffectParams.FieldSizes[this.GetCurrentLevel()];
+        }
+
+        public override float GetNextValue()
+        {
+            return StaticParams.DiscordAreaEffectParams.FieldSizes[this.GetCurrentLevel() + 1];
+        }
+
         public override int GetAttackCount(int? level = null)
         {
             return GetAttackCount_Statick(level);            

@@ -54,6 +54,14 @@ namespace Assets.Scripts.UnitUpgradeStrategies.CommonUpgradeStrategies
             return Repository.GetMoneyByKillLevel();
         }
 
+        /// <summary>
+        /// Not an area effect, so there are no uses to count.
+        /// </summary>
+        public override int GetAttackCount(int? level = null)
+        {
+            return 0;
+        }
+
         public override bool IsNotMaxLevel()
         {
             var level = this.GetCurrentLevel();
