@@ -22,6 +22,8 @@ namespace Assets.Scripts.UI
         public void DestroyPanel()
         {
             MenuSwithcer.GetInstance().CloseHistory();
+            // History and enemy info open with the menu's UpgradePanelOpened set; closing frees it.
+            GameObject.FindGameObjectWithTag("Menu").GetComponent<Menu>().UpgradePanelOpened = false;
             Destroy(transform.gameObject);
         }
     }

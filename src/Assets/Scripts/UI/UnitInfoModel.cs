@@ -1,4 +1,5 @@
 using System;
+using Assets.Scripts.GameObjects;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -14,6 +15,18 @@ namespace Assets.Scripts.UI
         public Text Name;
         public Text Description;
         public Text Params;
+        public GameObject Unit;
+
+        /// <summary>
+        /// The card shows a copy of its unit prefab with the unit's upgrade levels applied.
+        /// </summary>
+        private void Start()
+        {
+            var unit = UnitCreator.CreateUnitForUpgradePanel(Unit);
+            unit.InitFightParams();
+            SetUnit(unit);
+            UpdateUi(unit);
+        }
 
         public void SetUnit(Unit unit)
         {
