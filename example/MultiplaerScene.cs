@@ -1,0 +1,9 @@
+namespace Example
+{
+    internal static class MultiplaerScene
+    {
+        public static void Build()
+        {
+        }
+    }
+}
