@@ -50,7 +50,9 @@ namespace Example
             var buttons = Kit.Ui("ButtonsPanel", canvas.transform, 0, -440, Screen.width, 200);
 
             var gameScopeObject = Kit.Obj("GameScope").Tagged("GameScope");
-            gameScopeObject.Add<AudioSource>();
+            var music = gameScopeObject.Add<AudioSource>();
+            music.clip = Kit.Sound("BattleMusic", 60);
+            music.loop = true;
             gameScopeObject.Add<ScreenFader>();
             var gameScope = gameScopeObject.Add<GameScope>();
             gameScope.IsTestMode = IsTestMode;

@@ -156,6 +156,10 @@ namespace Example
             {
                 Show(root.transform, output);
             }
+            foreach (var music in Engine.SceneObjects().SelectMany(o => o.GetComponents<AudioSource>()).Where(a => a.loop && a.isPlaying))
+            {
+                output.WriteLine("music " + music.clip.name + " volume " + music.volume.ToString("0.00", CultureInfo.InvariantCulture));
+            }
             // The field is not drawn, so its fighters are listed: every unit out of the pool, and the boss.
             foreach (var unit in Engine.SceneObjects().Select(o => o.GetComponent<Unit>()).Where(u => u != null && !u.StopMode && u.ActionType != ActionType.Wait && u.gameObject.activeInHierarchy))
             {
@@ -181,6 +185,16 @@ namespace Example
             if (button != null)
             {
                 output.WriteLine(path + " [button] " + (button.interactable ? "interactable" : "not interactable"));
+            }
+            var slider = t.GetComponent<Slider>();
+            if (slider != null)
+            {
+                output.WriteLine(path + " [slider " + slider.value.ToString("0.00", CultureInfo.InvariantCulture) + "]");
+            }
+            var dropdown = t.GetComponent<Dropdown>();
+            if (dropdown != null)
+            {
+                output.WriteLine(path + " [dropdown " + dropdown.options[dropdown.value].text + "]");
             }
             var image = t.GetComponent<Image>();
             if (image != null && image.sprite != null)

@@ -41,7 +41,9 @@ namespace Example
             initializer.AllGoodUnits = Units.Player;
 
             var menuObject = Kit.Obj("Menu").Tagged("Menu");
-            menuObject.Add<AudioSource>().clip = Kit.Sound("MenuMusic", 60);
+            var music = menuObject.Add<AudioSource>();
+            music.clip = Kit.Sound("MenuMusic", 60);
+            music.loop = true;
             menuObject.Add<ScreenFader>();
             var menu = menuObject.Add<Menu>();
             menu.Canvas = canvas;
@@ -53,8 +55,8 @@ namespace Example
             menu.LevelUpButton = Kit.Button("LevelUp", page, "Up", menu.IncreaseLevel).gameObject;
             menu.LevelDownButton = Kit.Button("LevelDown", page, "Down", menu.DecreaseLevel).gameObject;
             menu.Stars = new[] { Kit.Picture("Star1", page), Kit.Picture("Star2", page), Kit.Picture("Star3", page) };
-            menu.IsLevelPerfect = Kit.Label("Perfect", page, "Perfect").gameObject;
-            menu.IsLevelNotPerfect = Kit.Label("NotPerfect", page, "Not perfect").gameObject;
+            menu.IsLevelPerfect = Kit.Ui("Perfect", page);
+            menu.IsLevelNotPerfect = Kit.Ui("NotPerfect", page);
             var levelParams = Kit.Ui("Chit", page).Add<Chit>();
             menu.LevelPointBySecInput = levelParams.LevelPointBySecInput = Kit.Field("LevelPointBySec", levelParams.transform);
             menu.LevelFuncShiftInput = levelParams.LevelFuncShiftInput = Kit.Field("LevelFuncShift", levelParams.transform);

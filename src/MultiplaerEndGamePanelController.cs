@@ -51,8 +51,19 @@ public class MultiplaerEndGamePanelController : MonoBehaviour
         ScoreText.text = (killScore + perfectVictory + levelBonus).ToString();
     }
 
+    /// <summary>
+    /// After a fight that unlocked a level with a story, the story panel comes first; it leads
+    /// back to the menu.
+    /// </summary>
     public void Close()
     {
+        var gameScope = _gameScope as GameScope;
+        if (gameScope != null && gameScope.NeedShowStory())
+        {
+            Instantiate(gameScope.StoryPanel, _gameScope.Canvas.transform, false);
+            Destroy(transform.gameObject);
+            return;
+        }
         SubMenu();
     }
 

@@ -355,6 +355,13 @@ namespace UnityEngine
             {
                 AwakeBehaviour(b);
             }
+            foreach (var audio in go._components.OfType<AudioSource>())
+            {
+                if (audio.playOnAwake && !audio.isPlaying)
+                {
+                    audio.Play();
+                }
+            }
             foreach (var child in go.transform._children.ToList())
             {
                 AwakeObject(child.gameObject);

@@ -357,6 +357,7 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1;
         public bool loop;
+        public bool playOnAwake = true;
         [NonSerialized] private bool _playing;
         [NonSerialized] private float _end;
 

@@ -231,6 +231,10 @@ namespace UnityEngine.UI
         {
             public string text;
 
+            public OptionData()
+            {
+            }
+
             public OptionData(string text)
             {
                 this.text = text;
