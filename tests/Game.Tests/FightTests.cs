@@ -1,0 +1,125 @@
+using System.Linq;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class FightTests
+    {
+        [Fact]
+        public void StartingABattleFromTheMenuShowsItsDifficultyAndLoadsTheFight()
+        {
+            using (var player = new Player())
+            {
+                player.Run("wait 1");
+                var output = player.Run("wait 1; tap TakeReward; tap StartBattle; wait 3; show; tap Continue; wait 2; show");
+                var loading = output.Split("scene ")[1];
+                Assert.Contains("Canvas/LoadingPanel/Difficult3 [button] interactable", loading);
+                Assert.Contains("scene GameGood", Player.LastShow(output)[0]);
+            }
+        }
+
+        [Fact]
+        public void TheFirstFightsTutorialWaitsForClicksAndIsNotShownAgain()
+        {
+            using (var player = new Player())
+            {
+                var output = player.Run("wait 3; tap Continue; wait 15; show; mouse down 960 600; mouse up 960 600; wait 10; show; " +
+                    "mouse down 960 600; mouse up 960 600; wait 1; show");
+                var shows = output.Split("scene GameGood");
+                Assert.Contains("BossTutorialPanel(Clone)/Text", shows[1]);
+                Assert.Contains("VillageTutorialPanel(Clone)/Text", shows[2]);
+                Assert.DoesNotContain("TutorialPanel", shows[3]);
+                Assert.Contains("Canvas/ScoreText: ", shows[3]);
+                var second = player.Run("wait 1; tap TakeReward; tap StartBattle; wait 3; tap Continue; wait 5; show");
+                Assert.DoesNotContain("TutorialPanel", second);
+                Assert.Contains(Player.LastShow(second), l => l.StartsWith("Canvas/ScoreText: ") && l.EndsWith(" / 30"));
+            }
+        }
+
+        [Fact]
+        public void UnitsAreSentForTheirPriceAndFightTheEnemy()
+        {
+            using (var player = new Player())
+            {
+                var output = player.Run(Play.FirstStart + "; wait 12; show; tap UnitPeasant; tap UnitPeasant; tap UnitSpearman; show; wait 10; show");
+                var shows = output.Split("scene GameGood");
+                Assert.Contains("Canvas/ScoreText: 30 / 30", shows[1]);
+                Assert.DoesNotContain("field Peasant", shows[1]);
+                Assert.Equal(2, shows[2].Split('\n').Count(l => l.StartsWith("field Peasant player")));
+                Assert.DoesNotContain("field Spearman", shows[2]);
+                Assert.Contains(shows[3].Split('\n'), l => l.StartsWith("field Skeleton enemy") && l.EndsWith("health 0/20 Die"));
+                Assert.Contains(shows[3].Split('\n'), l => l.StartsWith("field Peasant player") && !l.Contains("health 30/30"));
+            }
+        }
+
+        [Fact]
+        public void AVictorySavesMoneyStarsAndTheNextLevel()
+        {
+            using (var player = new Player())
+            {
+                var output = player.Run(Play.FirstFightWon + "; show; tap MenuButton; wait 1; tap ContinueButton; wait 2; tap TakeReward; wait 1; show");
+                var end = output.Split("scene ").Reverse().Skip(1).First().Split('\n');
+                Assert.Contains("Canvas/EndGamePanel(Clone)/Text: Victory", end);
+                Assert.Contains("Canvas/EndGamePanel(Clone)/LevelBonus: 135", end);
+                Assert.Contains("Canvas/EndGamePanel(Clone)/PerfectVictory: 30", end);
+                var score = end.Single(l => l.StartsWith("Canvas/EndGamePanel(Clone)/Score: ")).Split(' ')[1];
+                var menu = Player.LastShow(output);
+                Assert.Contains("Canvas/Money: " + (int.Parse(score) + 81), menu);
+                Assert.Contains("Canvas/Stars: 3", menu);
+                Assert.Contains("Canvas/MainPage/LevelDown [button] interactable", menu);
+            }
+        }
+
+        [Fact]
+        public void AFallenVillageIsADefeatThatUnlocksNothing()
+        {
+            using (var player = new Player())
+            {
+                var output = player.Run(Play.FirstStart + "; wait 120; show; tap MenuButton; wait 2; tap TakeReward; show");
+                Assert.Contains("Canvas/EndGamePanel(Clone)/Text: Defeat", output);
+                Assert.Contains("Canvas/VillageHealthBar [fill 0.00]", output);
+                var menu = Player.LastShow(output);
+                Assert.Contains("Canvas/Stars: 0", menu);
+                Assert.DoesNotContain("Canvas/MainPage/LevelDown [button] interactable", menu);
+            }
+        }
+
+        [Fact]
+        public void TheStoryPanelOfTheUnlockingVictoryLeadsToTheMenu()
+        {
+            using (var player = new Player())
+            {
+                var output = player.Run(Play.FirstFightWon + "; tap MenuButton; wait 1; show; tap ContinueButton; wait 2; show");
+                Assert.Contains("Canvas/StoryPanel(Clone)/Text: The enemy fell back, but new hordes come out of the forest.", output);
+                Assert.Contains("scene MainMenu", Player.LastShow(output)[0]);
+            }
+        }
+
+        [Fact]
+        public void RestartLoadsTheFightAgain()
+        {
+            using (var player = new Player())
+            {
+                var show = Player.LastShow(player.Run(Play.FirstFightWon + "; tap RestartButton; wait 1; show"));
+                Assert.Contains("scene GameGood, timeScale 1.8", show);
+                Assert.DoesNotContain(show, l => l.Contains("EndGamePanel"));
+            }
+        }
+
+        [Fact]
+        public void LosingFocusPausesOnceWithTheGameMenuThatGoesOnOrLeaves()
+        {
+            using (var player = new Player())
+            {
+                var output = player.Run(Play.FirstStart + "; wait 2; focus false; focus true; wait 1; show; tap ContinueButton; wait 1; show; " +
+                    "focus false; tap MenuButton; wait 2; show");
+                var shows = output.Split("scene ");
+                Assert.StartsWith("GameGood, timeScale 0", shows[1]);
+                Assert.Single(shows[1].Split('\n'), l => l == "Canvas/GameMenuPanel(Clone)/Text: Pause");
+                Assert.StartsWith("GameGood, timeScale 1.8", shows[2]);
+                Assert.DoesNotContain("GameMenuPanel", shows[2]);
+                Assert.StartsWith("MainMenu", shows[3]);
+            }
+        }
+    }
+}
