@@ -84,9 +84,19 @@ namespace Example
             return !Engine.QuitRequested;
         }
 
+        /// <summary>Siblings of the same name are told apart by their index: Row[0], Row[1].</summary>
         private static string PathOf(Transform t)
         {
-            return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+            var name = t.name;
+            if (t.parent != null)
+            {
+                var twins = Enumerable.Range(0, t.parent.childCount).Select(t.parent.GetChild).Where(c => c.name == t.name).ToList();
+                if (twins.Count > 1)
+                {
+                    name += "[" + twins.IndexOf(t) + "]";
+                }
+            }
+            return t.parent == null ? name : PathOf(t.parent) + "/" + name;
         }
 
         /// <summary>The topmost (latest) active object of that name or path.</summary>
