@@ -57,7 +57,7 @@ namespace Example
             menu.Stars = new[] { Kit.Picture("Star1", page), Kit.Picture("Star2", page), Kit.Picture("Star3", page) };
             menu.IsLevelPerfect = Kit.Ui("Perfect", page);
             menu.IsLevelNotPerfect = Kit.Ui("NotPerfect", page);
-            var levelParams = Kit.Ui("Chit", page).Add<Chit>();
+            var levelParams = Kit.Ui("Chit", canvas.transform).Add<Chit>();
             menu.LevelPointBySecInput = levelParams.LevelPointBySecInput = Kit.Field("LevelPointBySec", levelParams.transform);
             menu.LevelFuncShiftInput = levelParams.LevelFuncShiftInput = Kit.Field("LevelFuncShift", levelParams.transform);
             menu.LevelFuncLengthtInput = levelParams.LevelFuncLengthtInput = Kit.Field("LevelFuncLength", levelParams.transform);

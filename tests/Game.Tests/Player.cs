@@ -64,6 +64,13 @@ namespace Game.Tests
             return output.Substring(start).Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
         }
 
+        /// <summary>The number after a line's prefix, as in "Canvas/Money: 120".</summary>
+        public static int Number(string show, string prefix)
+        {
+            var line = show.Split('\n').First(l => l.StartsWith(prefix));
+            return int.Parse(line.Substring(prefix.Length).Trim());
+        }
+
         public void Dispose()
         {
             File.Delete(PrefsFile);

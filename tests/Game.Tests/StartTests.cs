@@ -27,8 +27,8 @@ namespace Game.Tests
                 Assert.Contains("scene MainMenu, timeScale 1", show);
                 Assert.Contains("Canvas/Money: 0", show);
                 Assert.Contains("Canvas/Stars: 0", show);
-                Assert.Contains("Canvas/MainPage/Chit/LevelPointBySec/Text: 6", show);
-                Assert.Contains("Canvas/MainPage/Chit/LevelFuncShift/Text: 1.5", show);
+                Assert.Contains("Canvas/Chit/LevelPointBySec/Text: 6", show);
+                Assert.Contains("Canvas/Chit/LevelFuncShift/Text: 1.5", show);
             }
         }
 
