@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using Assets.Scripts;
+using Assets.Scripts.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -173,8 +175,16 @@ namespace Example
             // The field is not drawn, so its fighters are listed: every unit out of the pool, and the boss.
             foreach (var unit in Engine.SceneObjects().Select(o => o.GetComponent<Unit>()).Where(u => u != null && !u.StopMode && u.ActionType != ActionType.Wait && u.gameObject.activeInHierarchy))
             {
-                output.WriteLine(string.Format(CultureInfo.InvariantCulture, "field {0} {1} x={2:0.0} health {3:0.#}/{4:0.#} {5}",
-                    unit.Name, unit.IsPlayer ? "player" : "enemy", unit.GetCurrentPosition().x, unit.CurrentHealth, unit.Health, unit.ActionType));
+                output.WriteLine(string.Format(CultureInfo.InvariantCulture, "field {0} {1} x={2:0.0} health {3:0.#}/{4:0.#} {5} anim {6:0.00}",
+                    unit.Name, unit.IsPlayer ? "player" : "enemy", unit.GetCurrentPosition().x, unit.CurrentHealth, unit.Health, unit.ActionType, unit.GetAnimator().speed));
+            }
+            var scope = GameObject.FindGameObjectWithTag("GameScope")?.GetComponent<GameScopeBase>();
+            if (scope != null && scope.GetDeacelerationAreaEffects() != null)
+            {
+                foreach (var effect in scope.GetDeacelerationAreaEffects().Cast<AreaEffectButton>().Concat(scope.GetPlayerRageAreaEffects()).Concat(scope.GetDiscordAreaEffects()))
+                {
+                    output.WriteLine("effect " + effect.name + " on the field");
+                }
             }
             foreach (var boss in Engine.SceneObjects().Select(o => o.GetComponent<Boss>()).Where(b => b != null))
             {

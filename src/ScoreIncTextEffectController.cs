@@ -34,6 +34,8 @@ public class ScoreIncTextEffectController : MonoBehaviour
         if (_gameScope != null)
         { 
             _gameScope.IncScore(_score);
+            // The label is redrawn only on request, as for kill rewards.
+            _gameScope.SetNeedUpdateScoreTrue();
         }
         else
         {

@@ -1,0 +1,87 @@
+using System.Linq;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class AbilityTests
+    {
+        /// <summary>After the first fight: money from the cheat panel, two potato bags and the three area effects at level 1.</summary>
+        private const string Equip = "wait 1; tap TakeReward; tap AddMoney; tap Upgrades; wait 1; tap BuyPotatoes; wait 1; tap UpgradeButton; tap UpgradeButton; tap CloseButton; wait 1; " +
+            "tap DecelerationAreaEffect; wait 1; tap UpgradeButton; tap CloseButton; wait 1; tap PlayerRageAreaEffect; wait 1; tap UpgradeButton; tap CloseButton; wait 1; " +
+            "tap DiscordAreaEffect; wait 1; tap UpgradeButton; tap CloseButton; wait 1";
+
+        private const string ToTheFight = "wait 1; tap StartBattle; wait 3; tap Continue; wait 9";
+
+        private static string[] Shows(string output)
+        {
+            return output.Split("scene GameGood").Skip(1).ToArray();
+        }
+
+        [Fact]
+        public void APotatoBagIsSpentAtOnceAndItsPotatoesCome()
+        {
+            using (var player = new Player())
+            {
+                player.Run(Play.FirstFightWon);
+                player.Run(Equip);
+                var output = player.Run(ToTheFight + "; tap UnitPeasant; tap UnitPeasant; wait 0.1; show; tap PotatoBag; wait 1; show");
+                var shows = Shows(output);
+                Assert.Contains("Canvas/ButtonsPanel/PotatoBag/Count: 2", shows[0]);
+                Assert.Contains("Canvas/ButtonsPanel/PotatoBag/Count: 1", shows[1]);
+                Assert.True(Score(shows[1]) >= Score(shows[0]) + 10, output);
+                Assert.Contains("Bags: <color=green>1</color>", player.Run("wait 1; tap Upgrades; wait 1; tap BuyPotatoes; wait 1; show"));
+            }
+        }
+
+        private static int Score(string show)
+        {
+            var line = show.Split('\n').First(l => l.StartsWith("Canvas/ScoreText: "));
+            return int.Parse(line.Substring("Canvas/ScoreText: ".Length).Split(' ')[0]);
+        }
+
+        [Fact]
+        public void EachAreaEffectActsOnItsStripForItsTimeAndCountsDown()
+        {
+            using (var player = new Player())
+            {
+                var locked = player.Run(Play.FirstFightWon);
+                Assert.DoesNotContain("ButtonsPanel/Deceleration", locked);
+                player.Run(Equip);
+                // The rage strip lies ahead of the units just sent; they pass it while it lasts.
+                var output = player.Run(ToTheFight + "; tap UnitPeasant; tap UnitPeasant; wait 1; tap PlayerRage; mouse down 700 600; mouse up 700 600; " +
+                    string.Concat(Enumerable.Repeat("show; wait 0.5; ", 12)) + "show; tap Deceleration; mouse down 960 600; mouse up 960 600; wait 1; show; wait 5; show; " +
+                    "tap Discord; mouse down 1200 600; mouse up 1200 600; show; wait 6; show");
+                var shows = Shows(output);
+                Assert.Contains("effect PlayerRage on the field", shows[0]);
+                Assert.Contains("Canvas/ButtonsPanel/PlayerRage/Count: 1", shows[0]);
+                Assert.Contains(shows.Take(11).SelectMany(s => s.Split('\n')), l => l.StartsWith("field Peasant player") && l.EndsWith("anim 1.20"));
+                Assert.DoesNotContain("effect PlayerRage", shows[12]);
+                Assert.Contains("effect Deceleration on the field", shows[13]);
+                Assert.Contains("Canvas/ButtonsPanel/Deceleration/Count: 2", shows[13]);
+                Assert.Contains("Canvas/ButtonsPanel/Deceleration [fill 0.8", shows[13]);
+                Assert.DoesNotContain("effect Deceleration", shows[14]);
+                Assert.Contains("effect Discord on the field", shows[15]);
+                Assert.Contains("Canvas/ButtonsPanel/Discord [button] not interactable", shows[15]);
+                Assert.DoesNotContain("effect Discord", shows[16]);
+            }
+        }
+
+        [Fact]
+        public void TheRewardedAdPaysPotatoesOnceAnHour()
+        {
+            using (var player = new Player())
+            {
+                var output = player.Run(Play.FirstStart + "; tap UnitPeasant; tap UnitPeasant; show; tap AdButton; wait 1; show; wait 10; show");
+                var shows = Shows(output);
+                Assert.Contains("Canvas/Ads/AdButton [button] interactable", shows[0]);
+                Assert.Contains("Ad shown: rewardedVideo", output);
+                Assert.StartsWith(", timeScale 1.8", shows[1]);
+                Assert.True(Score(shows[0]) < 10, output);
+                Assert.Equal(30, Score(shows[1]));
+                Assert.DoesNotContain("AdButton", shows[1]);
+                Assert.DoesNotContain("AdButton", shows[2]);
+                Assert.DoesNotContain("AdButton", player.Run("wait 1; tap TakeReward; tap StartBattle; wait 3; tap Continue; wait 5; show"));
+            }
+        }
+    }
+}
