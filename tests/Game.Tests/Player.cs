@@ -12,9 +12,10 @@ namespace Game.Tests
     /// </summary>
     public sealed class Player : IDisposable
     {
-        private static int _nextPort = 42000 + Environment.ProcessId % 1000 * 20;
+        private static int _nextPort = 42000 + System.Environment.ProcessId % 1000 * 20;
         public readonly string PrefsFile = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
         public readonly int Port = System.Threading.Interlocked.Add(ref _nextPort, 10);
+        public readonly System.Collections.Generic.Dictionary<string, string> Environment = new System.Collections.Generic.Dictionary<string, string>();
 
         public string Run(string commands, params string[] args)
         {
@@ -54,6 +55,10 @@ namespace Game.Tests
             }
             info.Environment["PLAYERPREFS_FILE"] = PrefsFile;
             info.Environment["ROOM_PORT"] = Port.ToString();
+            foreach (var variable in Environment)
+            {
+                info.Environment[variable.Key] = variable.Value;
+            }
             return Process.Start(info);
         }
 
