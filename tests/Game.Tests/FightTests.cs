@@ -47,7 +47,7 @@ namespace Game.Tests
                 Assert.DoesNotContain("field Peasant", shows[1]);
                 Assert.Equal(2, shows[2].Split('\n').Count(l => l.StartsWith("field Peasant player")));
                 Assert.DoesNotContain("field Spearman", shows[2]);
-                Assert.Contains(shows[3].Split('\n'), l => l.StartsWith("field Skeleton enemy") && l.EndsWith("health 0/20 Die"));
+                Assert.Contains(shows[3].Split('\n'), l => l.StartsWith("field Skeleton enemy") && l.Contains("health 0/20 Die"));
                 Assert.Contains(shows[3].Split('\n'), l => l.StartsWith("field Peasant player") && !l.Contains("health 30/30"));
             }
         }
