@@ -126,9 +126,9 @@ namespace Assets.Scripts
                 _unitsByProbabilityRanges.Add(new Pair<float, UnitProbInfo>(_probabilitySum, new UnitProbInfo() {UnitId = unitIndex, Probability = unitProbability}));
                 _unitsEfficiencies.Add(unitIndex, unitEfficiency);
             }
-            // Level numbers are 1-based; this overwrites the pool-fill rate used in the
-            // constructor.
-            _pointBySec = _gameScope.GetLevels()[_gameLevel - 1].GetComponent<Level>().LevelPointsInSec / 23;
+            // The level index is 0-based, as GameScope.Level; this overwrites the pool-fill rate
+            // used in the constructor.
+            _pointBySec = _gameScope.GetLevels()[_gameLevel].GetComponent<Level>().LevelPointsInSec / 23;
             _nextUnitId = GetUnitIdForCreating();
             _points = _unitsEfficiencies.First().Value;
             
