@@ -43,10 +43,11 @@ namespace Assets.Scripts.GameObjects
 
         void Update()
         {
-            // Checked every frame, and the match ends once health is exactly zero.
+            // Checked every frame, and the match ends once health is exactly zero: a defeat when
+            // this is the player's village, a victory when it is the opponent's.
             if (CurrentHealth == 0)
             {
-                _gameScope.EndGame(false);
+                _gameScope.EndGame(!IsPlayer);
             }
         }
 
