@@ -72,7 +72,7 @@ namespace Example
             gameScope.EnemyAttackPoint = Kit.Obj("EnemyAttackPoint", null, 10, -1);
             gameScope.PlayerStartPoint = Kit.Obj("PlayerStartPoint", null, -9, -1);
             gameScope.EnemyStartPoint = Kit.Obj("EnemyStartPoint", null, 14, -1);
-            gameScope.DoorOpenPoint = Kit.Obj("DoorOpenPoint", null, -8, -1);
+            gameScope.DoorOpenPoint = Kit.Obj("DoorOpenPoint", null, -7, -1);
 
             var repository = Kit.Obj("UnitRepository").Add<UnitRepository>();
             repository.Units = Units.Enemies.ToArray();

@@ -45,8 +45,8 @@ namespace Example
             gameScope.EnemyAttackPoint = Village("EnemyVillage", 10, false, canvas);
             gameScope.PlayerStartPoint = Kit.Obj("PlayerStartPoint", null, -9, -1);
             gameScope.EnemyStartPoint = Kit.Obj("EnemyStartPoint", null, 9, -1);
-            gameScope.DoorOpenPointGood = Kit.Obj("DoorOpenPointGood", null, -8, -1);
-            gameScope.DoorOpenPointBad = Kit.Obj("DoorOpenPointBad", null, 8, -1);
+            gameScope.DoorOpenPointGood = Kit.Obj("DoorOpenPointGood", null, -7, -1);
+            gameScope.DoorOpenPointBad = Kit.Obj("DoorOpenPointBad", null, 7, -1);
             var repository = Kit.Obj("UnitRepository").Add<UnitRepository>();
             repository.Units = Units.Player.ToArray();
             gameScope.UnitRepository = repository.gameObject;

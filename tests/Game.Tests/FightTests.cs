@@ -53,6 +53,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AHealerHealsItsWoundedFriends()
+        {
+            using (var player = new Player())
+            {
+                player.Run(Play.FirstFightWon);
+                var output = player.Run("wait 1; tap TakeReward; wait 1; tap AddMoney; tap Upgrades; wait 1; tap UpgradeMonk; wait 1; tap UnlockButton; wait 0.5; " +
+                    "tap CloseButton; wait 1; tap Back; wait 1; tap StartBattle; wait 3; tap Continue; wait 12; tap UnitPeasant; tap UnitPeasant; wait 3; tap UnitMonk; " +
+                    string.Concat(Enumerable.Repeat("wait 0.5; show; ", 12)));
+                var peasants = output.Split("scene GameGood").Skip(1)
+                    .Select(show => show.Split('\n').Where(l => l.StartsWith("field Peasant player"))
+                        .Select(l => float.Parse(l.Split(' ')[5].Split('/')[0], System.Globalization.CultureInfo.InvariantCulture)).ToArray())
+                    .ToArray();
+                Assert.Contains("field Monk player", output);
+                Assert.True(Enumerable.Range(1, peasants.Length - 1).Any(k => peasants[k].Zip(peasants[k - 1], (now, before) => now > before).Any(b => b)), output);
+            }
+        }
+
+        [Fact]
         public void AVictorySavesMoneyStarsAndTheNextLevel()
         {
             using (var player = new Player())
