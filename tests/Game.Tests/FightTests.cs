@@ -89,6 +89,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AReplayedLevelPaysNoLevelBonusAndKeepsItsStars()
+        {
+            using (var player = new Player())
+            {
+                player.Run(Play.FirstFightWon);
+                var output = player.Run("wait 1; tap TakeReward; tap LevelDown; tap StartBattle; wait 3; tap Continue; wait 3; " + Play.SendUnits(60) +
+                    "show; tap MenuButton; wait 2; show");
+                Assert.Contains("Canvas/EndGamePanel(Clone)/Text: Victory", output);
+                Assert.Contains("Canvas/EndGamePanel(Clone)/LevelBonus: 0", output);
+                Assert.Contains("Canvas/Stars: 3", Player.LastShow(output));
+            }
+        }
+
+        [Fact]
         public void AFallenVillageIsADefeatThatUnlocksNothing()
         {
             using (var player = new Player())

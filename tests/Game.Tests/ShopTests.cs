@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
+    [Collection("In this process")]
     public class ShopTests
     {
         [Fact]
