@@ -50,9 +50,7 @@ namespace Example
             var buttons = Kit.Ui("ButtonsPanel", canvas.transform, 0, -440, Screen.width, 200);
 
             var gameScopeObject = Kit.Obj("GameScope").Tagged("GameScope");
-            var music = gameScopeObject.Add<AudioSource>();
-            music.clip = Kit.Sound("BattleMusic", 60);
-            music.loop = true;
+            Kit.Music(gameScopeObject, "BattleMusic");
             gameScopeObject.Add<ScreenFader>();
             var gameScope = gameScopeObject.Add<GameScope>();
             gameScope.IsTestMode = IsTestMode;
@@ -212,7 +210,8 @@ namespace Example
             return go;
         }
 
-        private static void UnitButton(Transform panel, int index)
+        /// <summary>One per player unit; it hides itself for a locked one.</summary>
+        public static void UnitButton(Transform panel, int index)
         {
             var unit = Units.Player[index];
             var go = Kit.Ui("Unit" + unit.name, panel);

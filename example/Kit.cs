@@ -97,6 +97,14 @@ namespace Example
             return go.AddComponent<Canvas>();
         }
 
+        /// <summary>A looping music clip, played on awake.</summary>
+        public static void Music(GameObject go, string name)
+        {
+            var music = go.AddComponent<AudioSource>();
+            music.clip = Sound(name, 60);
+            music.loop = true;
+        }
+
         public static AudioClip Sound(string name, float seconds = 0.5f)
         {
             return AudioClip.Create(name, (int)(seconds * 8000), 1, 8000, false);

@@ -25,15 +25,7 @@ namespace Example
             var switcher = camera.Add<MenuSwithcer>();
             switcher.Scene = canvas.gameObject;
 
-            var money = Kit.Label("Money", canvas.transform).gameObject.Tagged("Money").Add<MoneyController>();
-            money.MoneyText = money.GetComponent<Text>();
-            var stars = Kit.Label("Stars", canvas.transform).gameObject.Tagged("Stars").Add<MoneyController>();
-            stars.StarsText = stars.GetComponent<Text>();
-
-            var sceneController = Kit.Obj("UpgradeSceneController").Tagged("SceneController").Add<UpgradeSceneController>();
-            sceneController.MoneyText = money.MoneyText;
-            sceneController.StarsText = stars.StarsText;
-            sceneController.Canvas = canvas;
+            var money = Panels.Counters(canvas);
 
             var initializer = Kit.Obj("GameInitializer").Add<GameInitializer>();
             initializer.UnitsToUnlock.Add(Units.Player[0]);
@@ -41,9 +33,7 @@ namespace Example
             initializer.AllGoodUnits = Units.Player;
 
             var menuObject = Kit.Obj("Menu").Tagged("Menu");
-            var music = menuObject.Add<AudioSource>();
-            music.clip = Kit.Sound("MenuMusic", 60);
-            music.loop = true;
+            Kit.Music(menuObject, "MenuMusic");
             menuObject.Add<ScreenFader>();
             var menu = menuObject.Add<Menu>();
             menu.Canvas = canvas;

@@ -21,19 +21,10 @@ namespace Example
             var perfectStar = Kit.Ui("PerfectStar", canvas.transform);
             perfectStar.Add<Assets.Scripts.UI.PerfectStarController>();
             Kit.Animate(perfectStar, false, Kit.State("Shown", null, ("state", 0)), Kit.State("Hidden", null, ("state", 1)));
-            var money = Kit.Label("Money", canvas.transform).gameObject.Tagged("Money").Add<MoneyController>();
-            money.MoneyText = money.GetComponent<Text>();
-            var stars = Kit.Label("Stars", canvas.transform).gameObject.Tagged("Stars").Add<MoneyController>();
-            stars.StarsText = stars.GetComponent<Text>();
-            var sceneController = Kit.Obj("UpgradeSceneController").Tagged("SceneController").Add<UpgradeSceneController>();
-            sceneController.MoneyText = money.MoneyText;
-            sceneController.StarsText = stars.StarsText;
-            sceneController.Canvas = canvas;
+            Panels.Counters(canvas);
 
             var gameScopeObject = Kit.Obj("GameScope").Tagged("GameScope");
-            var music = gameScopeObject.Add<AudioSource>();
-            music.clip = Kit.Sound("BattleMusic", 60);
-            music.loop = true;
+            Kit.Music(gameScopeObject, "BattleMusic");
             gameScopeObject.Add<ScreenFader>();
             var gameScope = gameScopeObject.Add<GameScopeMultiplaer>();
             gameScope.ScoreText = scoreText;
@@ -56,15 +47,7 @@ namespace Example
             var buttons = Kit.Ui("ButtonsPanel", canvas.transform, 0, -440, Screen.width, 200);
             for (var i = 0; i < Units.Player.Count; i++)
             {
-                var unit = Units.Player[i];
-                var go = Kit.Ui("Unit" + unit.name, buttons.transform);
-                go.Add<Image>();
-                var create = go.Add<Assets.Scripts.UI.CreateUnitButton>();
-                create.Unit = unit;
-                create.Index = i;
-                create.Icon = Kit.Picture("Icon", go.transform);
-                create.PriceText = Kit.Label("Price", go.transform);
-                go.Add<Button>().onClick.AddPersistentListener((UnityAction)create.OnClick);
+                GameGoodScene.UnitButton(buttons.transform, i);
             }
 
             var menuPanel = Kit.Ui("MultiplaerMenuPanel", canvas.transform);

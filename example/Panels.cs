@@ -170,6 +170,20 @@ namespace Example
             return go;
         }
 
+        /// <summary>The money and stars counters (tags Money and Stars) and the UpgradeSceneController that refreshes them.</summary>
+        public static MoneyController Counters(Canvas canvas)
+        {
+            var money = Kit.Label("Money", canvas.transform).gameObject.Tagged("Money").Add<MoneyController>();
+            money.MoneyText = money.GetComponent<Text>();
+            var stars = Kit.Label("Stars", canvas.transform).gameObject.Tagged("Stars").Add<MoneyController>();
+            stars.StarsText = stars.GetComponent<Text>();
+            var sceneController = Kit.Obj("UpgradeSceneController").Tagged("SceneController").Add<UpgradeSceneController>();
+            sceneController.MoneyText = money.MoneyText;
+            sceneController.StarsText = stars.StarsText;
+            sceneController.Canvas = canvas;
+            return money;
+        }
+
         /// <summary>One button per player unit (tag UpgradeButton), the common upgrades and the potato bags.</summary>
         public static UpgradeCommonButton UpgradeButtons(Transform page, int[] maxMoneyByLevel)
         {
