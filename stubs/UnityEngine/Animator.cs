@@ -63,11 +63,6 @@ namespace UnityEngine
         internal readonly List<AnimationEvent> Events = new List<AnimationEvent>();
         internal readonly List<KeyValuePair<string, AnimationCurve>> ActiveCurves = new List<KeyValuePair<string, AnimationCurve>>();
 
-        public AnimationEvent[] events
-        {
-            get { return Events.ToArray(); }
-        }
-
         public void AddEvent(AnimationEvent evt)
         {
             Events.Add(evt);
@@ -108,7 +103,6 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal string Name;
-        public float normalizedTime;
 
         public bool IsName(string name)
         {
@@ -131,19 +125,9 @@ namespace UnityEngine
             _parameters[name] = value;
         }
 
-        public int GetInteger(string name)
-        {
-            return _parameters.TryGetValue(name, out var v) ? (int)v : 0;
-        }
-
         public void SetBool(string name, bool value)
         {
             _parameters[name] = value ? 1 : 0;
-        }
-
-        public bool GetBool(string name)
-        {
-            return _parameters.TryGetValue(name, out var v) && v != 0;
         }
 
         public void SetFloat(string name, float value)
@@ -153,8 +137,7 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            var length = _state?.motion?.length ?? 1;
-            return new AnimatorStateInfo { Name = _state?.name, normalizedTime = length > 0 ? _time / length : 0 };
+            return new AnimatorStateInfo { Name = _state?.name };
         }
 
         private bool Holds(AnimatorState state)

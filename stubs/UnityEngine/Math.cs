@@ -16,11 +16,6 @@ namespace UnityEngine
             this.y = y;
         }
 
-        public static Vector2 zero
-        {
-            get { return new Vector2(0, 0); }
-        }
-
         public float magnitude
         {
             get { return (float)Math.Sqrt(x * x + y * y); }
@@ -133,11 +128,6 @@ namespace UnityEngine
             return new Vector3(a.x * d, a.y * d, a.z * d);
         }
 
-        public static Vector3 operator *(float d, Vector3 a)
-        {
-            return a * d;
-        }
-
         public static Vector3 operator /(Vector3 a, float d)
         {
             return new Vector3(a.x / d, a.y / d, a.z / d);
@@ -156,21 +146,6 @@ namespace UnityEngine
         public float z;
         public float w;
 
-        public static Quaternion identity
-        {
-            get { return new Quaternion { w = 1 }; }
-        }
-
-        /// <summary>The stand-in keeps the Euler angles in x, y and z.</summary>
-        public static Quaternion Euler(float x, float y, float z)
-        {
-            return new Quaternion { x = x, y = y, z = z, w = 1 };
-        }
-
-        public Vector3 eulerAngles
-        {
-            get { return new Vector3(x, y, z); }
-        }
     }
 
     public struct Color
@@ -188,15 +163,6 @@ namespace UnityEngine
             this.a = a;
         }
 
-        public static Color white
-        {
-            get { return new Color(1, 1, 1); }
-        }
-
-        public static Color black
-        {
-            get { return new Color(0, 0, 0); }
-        }
     }
 
     public struct Rect
@@ -250,11 +216,6 @@ namespace UnityEngine
             return length - Math.Abs(cycle - length);
         }
 
-        public static float Abs(float f)
-        {
-            return Math.Abs(f);
-        }
-
         public static float Min(float a, float b)
         {
             return Math.Min(a, b);
@@ -288,9 +249,5 @@ namespace UnityEngine
             }
         }
 
-        public static float value
-        {
-            get { return Range(0f, 1f); }
-        }
     }
 }

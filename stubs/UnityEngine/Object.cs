@@ -108,11 +108,6 @@ namespace UnityEngine
             }
         }
 
-        public GameObject gameObject
-        {
-            get { return this; }
-        }
-
         public bool activeSelf
         {
             get { return _activeSelf; }
@@ -173,29 +168,6 @@ namespace UnityEngine
             return _components.Where(c => !c._destroyed).OfType<T>().ToArray();
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            var own = GetComponent<T>();
-            if (own != null)
-            {
-                return own;
-            }
-            foreach (var child in transform._children)
-            {
-                var found = child.gameObject.GetComponentInChildren<T>();
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return default(T);
-        }
-
-        public bool CompareTag(string value)
-        {
-            return tag == value;
-        }
-
         /// <summary>Active scene objects only; prefabs are never found.</summary>
         public static GameObject FindGameObjectWithTag(string tag)
         {
@@ -207,10 +179,6 @@ namespace UnityEngine
             return Engine.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
         }
 
-        public static GameObject Find(string name)
-        {
-            return Engine.SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
-        }
     }
 
     public class Component : Object
@@ -254,15 +222,6 @@ namespace UnityEngine
             return _gameObject.GetComponents<T>();
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            return _gameObject.GetComponentInChildren<T>();
-        }
-
-        public bool CompareTag(string value)
-        {
-            return _gameObject.tag == value;
-        }
     }
 
     /// <summary>
@@ -283,18 +242,6 @@ namespace UnityEngine
             set { localPosition = _parent == null ? value : value - _parent.position; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return _parent == null ? localEulerAngles : _parent.eulerAngles + localEulerAngles; }
-            set { localEulerAngles = _parent == null ? value : value - _parent.eulerAngles; }
-        }
-
-        public Quaternion rotation
-        {
-            get { return Quaternion.Euler(eulerAngles.x, eulerAngles.y, eulerAngles.z); }
-            set { eulerAngles = value.eulerAngles; }
-        }
-
         public Transform parent
         {
             get { return _parent; }
@@ -304,11 +251,6 @@ namespace UnityEngine
         public int childCount
         {
             get { return _children.Count; }
-        }
-
-        public Transform root
-        {
-            get { return _parent == null ? this : _parent.root; }
         }
 
         public Transform GetChild(int index)
@@ -423,15 +365,6 @@ namespace UnityEngine
             return coroutine;
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                routine.Stop();
-                _coroutines.Remove(routine);
-            }
-        }
-
         public void StopAllCoroutines()
         {
             foreach (var c in _coroutines.ToList())
@@ -441,10 +374,6 @@ namespace UnityEngine
             _coroutines.Clear();
         }
 
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]

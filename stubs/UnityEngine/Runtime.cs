@@ -13,10 +13,7 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0,
-        Backspace = 8,
-        Return = 13,
-        Escape = 27,
-        Space = 32
+        Escape = 27
     }
 
     public enum SystemLanguage
@@ -61,11 +58,6 @@ namespace UnityEngine
         public static float time
         {
             get { return Engine.GameTime; }
-        }
-
-        public static float unscaledTime
-        {
-            get { return Engine.UnscaledTime; }
         }
 
         public static float timeSinceLevelLoad
@@ -151,7 +143,6 @@ namespace UnityEngine
     /// <summary>An orthographic camera: screen pixels map onto the view around the camera's position.</summary>
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5;
 
         public static Camera main
@@ -243,7 +234,7 @@ namespace UnityEngine
             }
         }
 
-        public static void LogError(object message)
+        private static void LogError(object message)
         {
             lock (Lock)
             {
@@ -303,14 +294,6 @@ namespace UnityEngine
             }
         }
 
-        public static bool HasKey(string key)
-        {
-            lock (Values)
-            {
-                return Values.ContainsKey(key);
-            }
-        }
-
         public static void DeleteAll()
         {
             lock (Values)
@@ -320,7 +303,7 @@ namespace UnityEngine
             }
         }
 
-        public static void Save()
+        private static void Save()
         {
             File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
         }
@@ -419,7 +402,6 @@ namespace UnityEngine
         public Material material
         {
             get { return _material ?? (_material = new Material()); }
-            set { _material = value; }
         }
     }
 

@@ -69,16 +69,6 @@ namespace UnityEngine.Events
             _listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            _listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            _listeners.Clear();
-        }
-
         public void Invoke()
         {
             InvokePersistent(null);
@@ -103,11 +93,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             _listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            _listeners.Remove(call);
         }
 
         public void Invoke(T0 arg0)
@@ -153,7 +138,7 @@ namespace UnityEngine.UI
 {
     public class Graphic : MonoBehaviour
     {
-        public Color color = Color.white;
+        public Color color = new Color(1, 1, 1);
     }
 
     public class Image : Graphic
@@ -198,8 +183,6 @@ namespace UnityEngine.UI
         {
         }
 
-        public float minValue;
-        public float maxValue = 1;
         public SliderEvent onValueChanged = new SliderEvent();
         private float _value;
 
@@ -208,7 +191,7 @@ namespace UnityEngine.UI
             get { return _value; }
             set
             {
-                var clamped = Mathf.Clamp(value, minValue, maxValue);
+                var clamped = Mathf.Clamp01(value);
                 if (clamped == _value)
                 {
                     return;
@@ -300,7 +283,7 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; internal set; }
 
-        public bool IsValid()
+        internal bool IsValid()
         {
             return name != null;
         }
