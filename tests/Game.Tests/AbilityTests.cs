@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using Xunit;
 
@@ -47,23 +48,35 @@ namespace Game.Tests
                 var locked = player.Run(Play.FirstFightWon);
                 Assert.DoesNotContain("ButtonsPanel/Deceleration", locked);
                 player.Run(Equip);
-                // The rage strip lies ahead of the units just sent; they pass it while it lasts.
-                var output = player.Run(ToTheFight + "; tap UnitPeasant; tap UnitPeasant; wait 1; tap PlayerRage; mouse down 700 600; mouse up 700 600; " +
-                    string.Concat(Enumerable.Repeat("show; wait 0.5; ", 12)) + "show; tap Deceleration; mouse down 960 600; mouse up 960 600; wait 1; show; wait 5; show; " +
-                    "tap Discord; mouse down 1200 600; mouse up 1200 600; show; wait 6; show");
-                var shows = Shows(output);
-                Assert.Contains("effect PlayerRage on the field", shows[0]);
-                Assert.Contains("Canvas/ButtonsPanel/PlayerRage/Count: 1", shows[0]);
-                Assert.Contains(shows.Take(11).SelectMany(s => s.Split('\n')), l => l.StartsWith("field Peasant player") && l.EndsWith("anim 1.20"));
-                Assert.DoesNotContain("effect PlayerRage", shows[12]);
-                Assert.Contains("effect Deceleration on the field", shows[13]);
-                Assert.Contains("Canvas/ButtonsPanel/Deceleration/Count: 2", shows[13]);
-                Assert.Contains("Canvas/ButtonsPanel/Deceleration [fill 0.8", shows[13]);
-                Assert.DoesNotContain("effect Deceleration", shows[14]);
-                Assert.Contains("effect Discord on the field", shows[15]);
-                Assert.Contains("Canvas/ButtonsPanel/Discord [button] not interactable", shows[15]);
-                Assert.DoesNotContain("effect Discord", shows[16]);
+                using (var fight = new Session(player))
+                {
+                    fight.Type(ToTheFight + "; tap UnitPeasant; tap UnitPeasant");
+                    string show = null;
+                    Assert.True(Session.Until(() => Fighter(show = fight.Show("wait 0.2")) != null, () => { }));
+                    // The rage strip is laid on a peasant that fights; the camera looks at x = 0.
+                    var x = float.Parse(Fighter(show).Split(' ')[3].Substring(2), CultureInfo.InvariantCulture);
+                    var screenX = (int)((x / (5 * 1920 / 1080f) + 1) / 2 * 1920);
+                    var rage = new[] { fight.Show("tap PlayerRage; mouse down " + screenX + " 600; mouse up " + screenX + " 600"), fight.Show("wait 0.2"), fight.Show("wait 0.2") };
+                    Assert.Contains("effect PlayerRage on the field", rage[0]);
+                    Assert.Contains("Canvas/ButtonsPanel/PlayerRage/Count: 1", rage[0]);
+                    Assert.Contains(rage.SelectMany(s => s.Split('\n')), l => l.StartsWith("field Peasant player") && l.EndsWith("Fight anim 1.20"));
+                    Assert.DoesNotContain("effect PlayerRage", fight.Show("wait 6"));
+                    var deceleration = fight.Show("tap Deceleration; mouse down 960 600; mouse up 960 600; wait 1");
+                    Assert.Contains("effect Deceleration on the field", deceleration);
+                    Assert.Contains("Canvas/ButtonsPanel/Deceleration/Count: 2", deceleration);
+                    Assert.Contains("Canvas/ButtonsPanel/Deceleration [fill 0.8", deceleration);
+                    Assert.DoesNotContain("effect Deceleration", fight.Show("wait 5"));
+                    var discord = fight.Show("tap Discord; mouse down 1200 600; mouse up 1200 600");
+                    Assert.Contains("effect Discord on the field", discord);
+                    Assert.Contains("Canvas/ButtonsPanel/Discord [button] not interactable", discord);
+                    Assert.DoesNotContain("effect Discord", fight.Show("wait 6"));
+                }
             }
+        }
+
+        private static string Fighter(string show)
+        {
+            return show.Split('\n').FirstOrDefault(l => l.StartsWith("field Peasant player") && l.Contains(" Fight "));
         }
 
         [Fact]
