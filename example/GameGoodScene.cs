@@ -40,7 +40,6 @@ namespace Example
             var scoreText = Kit.Label("ScoreText", canvas.transform).gameObject.Tagged("ScoreText");
             var waveNum = Kit.Label("WaveNum", canvas.transform);
             Kit.Picture("BossHealthBar", canvas.transform).gameObject.Tagged("BossHealthBar");
-            var villageHealthBar = Kit.Picture("VillageHealthBar", canvas.transform);
             var perfectStar = Kit.Ui("PerfectStar", canvas.transform);
             perfectStar.Add<PerfectStarController>();
             Kit.Label("Text", perfectStar.transform, "Perfect");
@@ -61,12 +60,7 @@ namespace Example
             gameScope.MaxMoneyByLevel = MainMenuScene.MaxMoneyByLevel;
             gameScope.PotatoBufferUnitByLevel = PotatoBufferUnitByLevel;
 
-            var village = Kit.Obj("Village", null, -10, -1).Tagged("Village");
-            var villageComponent = village.Add<Village>();
-            villageComponent.Health = StaticParams.VillageStartHealth;
-            villageComponent.IsPlayer = true;
-            villageComponent.HealthBar = villageHealthBar.gameObject;
-            gameScope.PlayerAttackPoint = village;
+            gameScope.PlayerAttackPoint = MultiplaerScene.Village("Village", -10, true, canvas);
             gameScope.EnemyAttackPoint = Kit.Obj("EnemyAttackPoint", null, 10, -1);
             gameScope.PlayerStartPoint = Kit.Obj("PlayerStartPoint", null, -9, -1);
             gameScope.EnemyStartPoint = Kit.Obj("EnemyStartPoint", null, 14, -1);

@@ -82,7 +82,8 @@ namespace Example
             Kit.Animate(camera, false, Kit.State("Idle", null));
         }
 
-        private static GameObject Village(string name, float x, bool isPlayer, Canvas canvas)
+        /// <summary>A village (tag Village) with its health bar on the canvas.</summary>
+        public static GameObject Village(string name, float x, bool isPlayer, Canvas canvas)
         {
             var go = Kit.Obj(name, null, x, -1).Tagged("Village");
             var village = go.Add<Village>();
