@@ -1474,12 +1474,10 @@ public class Unit : MonoBehaviour, ITarget
 
     public virtual NullableFloat GetMoveTarget()
     {
-        if (_inDiscord)
+        if (_inDiscord && GetApponents().Any())
         {
             var apponents = GetApponents();
-            // The search starts from the first entry, so the list must not be empty here.
-            // Confusion always adds the allies, but if only this unit remains, FirstOrDefault
-            // gives null and the distance call fails.
+            // The search starts from the first entry; a unit with no one to fight keeps its usual target.
             ITarget nearestApponnet = apponents.FirstOrDefault();
             float nearestApponentDistance = Math.Abs(_currentPosition.x - nearestApponnet.GetCurrentPosition().x);
             foreach (var apponent in apponents)

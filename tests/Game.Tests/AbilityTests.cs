@@ -74,6 +74,21 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void DiscordOnALoneEnemyLetsTheFightGoOn()
+        {
+            using (var player = new Player())
+            {
+                player.Run(Play.FirstFightWon);
+                player.Run(Equip);
+                // Two level points a second bring one skeleton, which stands alone at the village from about 23 s.
+                var output = player.Run("wait 1; set LevelPointBySec 2; tap SaveLevelPointBySec; tap StartBattle; wait 3; tap Continue; wait 24; " +
+                    "tap Discord; mouse down 42 600; mouse up 42 600; wait 4; show");
+                Assert.Contains("effect Discord on the field", output);
+                Assert.Equal(2, Player.LastShow(output).Count(l => l.StartsWith("field Skeleton enemy")));
+            }
+        }
+
         private static string Fighter(string show)
         {
             return show.Split('\n').FirstOrDefault(l => l.StartsWith("field Peasant player") && l.Contains(" Fight "));
