@@ -21,14 +21,14 @@ namespace Assets.Scripts.Repository
 
         /// <summary>
         /// The first access to Repository runs this once, and it loads units and levels through
-        /// GetString. So the cache holds the mode (single or multiplayer) that
-        /// StaticParams.FightMode had at that moment. Later mode changes alter only where writes
-        /// go.
+        /// GetString for the mode (single or multiplayer) that StaticParams.FightMode has then.
+        /// FollowFightMode loads them again whenever the mode has changed since.
         /// </summary>
         static Repository()
         {
             peopleLevelPrefName = "peopleLevel";
             undeadLevelPrefName = "undeadLevel";
+            _cachedFightMode = StaticParams.FightMode;
             InitSaveModel();
             InitLevelSaveModel();
             _langMap = new Dictionary<SystemLanguage, int>();
@@ -43,6 +43,17 @@ namespace Assets.Scripts.Repository
         private static int _deacelerationAreaEffectLevel;
         private static int _playerRageAreaEffectLevel;
         private static int _discordAreaEffectLevel;
+        private static FightMode _cachedFightMode;
+
+        private static void FollowFightMode()
+        {
+            if (_cachedFightMode != StaticParams.FightMode)
+            {
+                _cachedFightMode = StaticParams.FightMode;
+                InitSaveModel();
+                InitLevelSaveModel();
+            }
+        }
 
         /// <summary>
         /// Saving an upgrade also unlocks the unit, because unlocked means present in _units. The
@@ -50,6 +61,7 @@ namespace Assets.Scripts.Repository
         /// </summary>
         public static void SaveUpgrade(Unit unit)
         {
+            FollowFightMode();
             var i = 0;
 
             if (!_units.ContainsKey(unit.Name))
@@ -81,6 +93,7 @@ namespace Assets.Scripts.Repository
         /// </summary>
         public static void SaveLevel(int level, bool isPerfect, float levelPointInSec, float funcShift, float funcLength, Difficult difficult)
         {
+            FollowFightMode();
             if (!_levels.ContainsKey(level))
             {
                 _levels.Add(level, new LevelSaveModel.LevelInfo
@@ -135,6 +148,7 @@ namespace Assets.Scripts.Repository
         {
             try
             {
+                FollowFightMode();
                 var units = isMultiplaerEnemy ? _enemyUnits : _units;
                 if (units.ContainsKey(unitName))
                 {
@@ -158,6 +172,7 @@ namespace Assets.Scripts.Repository
 
         public static bool IsUnitUnlocked(string unitName)
         {
+            FollowFightMode();
             return _units.ContainsKey(unitName);
         }
 
@@ -167,6 +182,7 @@ namespace Assets.Scripts.Repository
         /// </summary>
         public static Dictionary<string, SaveModel.UnitModel> GetAllUnlockedUnits()
         {
+            FollowFightMode();
             return _units;
         }
 
@@ -522,6 +538,7 @@ namespace Assets.Scripts.Repository
         /// </summary>
         public static LevelSaveModel.LevelInfo GetLevelInfo(int level)
         {
+            FollowFightMode();
             if (_levels.ContainsKey(level))
             {
                 return _levels[level];
@@ -731,6 +748,7 @@ namespace Assets.Scripts.Repository
         /// </summary>
         public static void MultiplaerSetUnlockedUnits(List<Unit> units)
         {
+            FollowFightMode();
             _units.Clear();
             foreach (var unit in units)
             {
