@@ -29,6 +29,7 @@ namespace Assets.Scripts.UI.Upgrade
         private List<Action> _upgradeActions;
         private List<Action<Unit>> _updateUnitActions;
         private UpgradeSceneController _upgradeSceneController;
+        private bool _openScoreIncPanelOnDestroy;
 
         public Action OpenPanelAction;
         public Unit Unit;
@@ -148,7 +149,8 @@ namespace Assets.Scripts.UI.Upgrade
         private void CloseUpgradePanelAndOpenScoreIncPanel()
         {
             CloseUpgradePanel();
-            _menu.ShowScoreIncUpgradePanel();
+            // The ScoreIncrease panel opens in DestroyPanel, once this one has freed the menu.
+            _openScoreIncPanelOnDestroy = true;
         }
 
         /// <summary>
@@ -291,6 +293,10 @@ namespace Assets.Scripts.UI.Upgrade
         {
             _menu.UpgradePanelOpened = false;
             Destroy(transform.gameObject);
+            if (_openScoreIncPanelOnDestroy)
+            {
+                _menu.ShowScoreIncUpgradePanel();
+            }
         }
 
         /// <summary>
