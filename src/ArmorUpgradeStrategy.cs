@@ -39,11 +39,11 @@ public class ArmorUpgradeStrategy : UnitUpgradeStrategyBase
 
     public override bool CanUpgrade(Unit unit, int money, int stars)
     {
-        // Star check is strict: stars must exceed ArmorStarPrice[Level]. The Level check comes
+        // Stars must reach ArmorStarPrice[Level]. The Level check comes
         // first, so the array is never read at or past max level.
         return  money >= Price 
             &&  Level < unit.ArmorMaxLevel 
-            &&  stars > unit.ArmorStarPrice[Level];
+            &&  stars >= unit.ArmorStarPrice[Level];
     }
 
     protected override void InitInternal(Unit unit)

@@ -37,7 +37,7 @@ public class WeaponUpgradeStrategy : UnitUpgradeStrategyBase
 	{
 		// Because && short-circuits, WeaponStarPrice[Level] is read only once Level is below
 		// WeaponMaxLevel.
-		return money >= Price && Level < unit.WeaponMaxLevel && stars > unit.WeaponStarPrice[Level];
+		return money >= Price && Level < unit.WeaponMaxLevel && stars >= unit.WeaponStarPrice[Level];
 	}
 
 	protected override void InitInternal(Unit unit)
