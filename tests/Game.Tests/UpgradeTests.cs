@@ -13,9 +13,11 @@ namespace Game.Tests
             using (var player = new Player())
             {
                 player.Run(Play.FirstFightWon);
-                var output = player.Run("wait 1; tap TakeReward; wait 1; tap Upgrades; wait 1; tap UpgradeMonk; wait 1; tap UnlockButton; wait 0.2; show; " +
-                    "tap InApp(Clone)/CloseButton; wait 1; tap AddMoney; tap UnlockButton; wait 0.2; show");
-                var shows = output.Split("scene MainMenu");
+                var output = player.Run("wait 1; tap TakeReward; wait 1; tap Upgrades; wait 1; tap UpgradeMonk; wait 1; tap OpenScoreIncButton; wait 2; show; tap CloseButton; wait 1; " +
+                    "tap UpgradeMonk; wait 1; tap UnlockButton; wait 0.2; show; tap InApp(Clone)/CloseButton; wait 1; tap AddMoney; tap UnlockButton; wait 0.2; show");
+                var shows = output.Split("scene MainMenu").Skip(1).ToArray();
+                Assert.Contains("Canvas/CommonUpgradePanel(Clone)/UpgradeName: Potatoes", shows[0]);
+                Assert.DoesNotContain("Canvas/UpgradePanel(Clone)", shows[0]);
                 Assert.Contains("UnlockPanel/UnlockPrice/Warning: !", shows[1]);
                 Assert.DoesNotContain("UnlockPanel/UnlockLevel/Warning", shows[1]);
                 Assert.Contains("Canvas/InApp(Clone)/CloseButton", shows[1]);
@@ -36,6 +38,7 @@ namespace Game.Tests
                 player.Run(Play.FirstFightWon);
                 var output = player.Run("wait 1; tap TakeReward; tap AddMoney; tap Upgrades; wait 1; tap UpgradePeasant; wait 1; show; " +
                     "tap UpgradeParamPanel(Clone)[0]/UpgradeButton; tap UpgradeParamPanel(Clone)[1]/UpgradeButton; tap UpgradeParamPanel(Clone)[1]/UpgradeButton; " +
+                    "tap UpgradeParamPanel(Clone)[2]/UpgradeButton; tap UpgradeParamPanel(Clone)[2]/UpgradeButton; tap UpgradeParamPanel(Clone)[1]/UpgradeButton; " +
                     "tap UpgradeParamPanel(Clone)[5]/UpgradeButton; tap UpgradeParamPanel(Clone)[5]/UpgradeButton; tap UpgradeParamPanel(Clone)[5]/UpgradeButton; " +
                     "tap UpgradeParamPanel(Clone)[5]/UpgradeButton; show");
                 var before = output.Split("scene MainMenu")[1];
@@ -43,10 +46,12 @@ namespace Game.Tests
                 Assert.Contains("Canvas/UpgradePanel(Clone)/Text: Health: <color=green>30</color>", before);
                 var after = Player.LastShow(output);
                 Assert.Contains("tap: UpgradeParamPanel(Clone)[5]/UpgradeButton is not interactable", output);
-                Assert.Contains("Canvas/Stars: 2", after);
+                // Weapon is bought with exactly the one star that its row asks.
+                Assert.Contains("Canvas/Stars: 0", after);
                 Assert.Contains(after, l => l.StartsWith(Row + "[0]/Params: Level 1 of 10 | Health: <color=green>+3</color>"));
-                Assert.Contains(after, l => l.StartsWith(Row + "[1]/Params: Level 2 of 5 |"));
-                Assert.Contains(Row + "[1]/Stars: 1", after);
+                Assert.Contains(after, l => l.StartsWith(Row + "[1]/Params: Level 3 of 5 |"));
+                Assert.Contains(after, l => l.StartsWith(Row + "[2]/Params: Level 2 of 5 |"));
+                Assert.Contains(Row + "[1]/Stars: 2", after);
                 Assert.Contains(Row + "[5]/Params: Level 3 of 3", after);
                 Assert.Contains(after, l => l.StartsWith("Canvas/UpgradePanel(Clone)/Text: Health: <color=green>33</color>"));
                 var fight = player.Run("wait 1; tap StartBattle; wait 3; tap Continue; wait 8; tap UnitPeasant; wait 0.1; show");
@@ -61,7 +66,8 @@ namespace Game.Tests
             {
                 player.Run(Play.FirstFightWon);
                 var output = player.Run("wait 1; tap TakeReward; tap AddMoney; tap Upgrades; wait 1; tap ScoreIncrease; wait 1; show; tap UpgradeButton; show; " +
-                    "tap CloseButton; wait 1; tap DecelerationAreaEffect; wait 1; tap UpgradeButton; show");
+                    "tap CloseButton; wait 1; tap DecelerationAreaEffect; wait 1; tap UpgradeButton; show; " +
+                    "tap CloseButton; wait 1; tap VillageHealth; wait 1; tap UpgradeButton; tap UpgradeButton; tap UpgradeButton");
                 var shows = output.Split("scene MainMenu");
                 Assert.Contains("Canvas/CommonUpgradePanel(Clone)/ParamsValue: Level 0 of 10", shows[1]);
                 Assert.Contains("Canvas/CommonUpgradePanel(Clone)/Price: 200", shows[1]);
@@ -69,7 +75,9 @@ namespace Game.Tests
                 Assert.Contains("Canvas/CommonUpgradePanel(Clone)/ParamsValue: Level 1 of 10", shows[2]);
                 Assert.Equal(Player.Number(shows[1], "Canvas/Money: ") - 200, Player.Number(shows[2], "Canvas/Money: "));
                 Assert.Contains("Enemies slower by <color=teal>-30%</color> (<color=green>-8%</color>)", shows[3]);
-                var fight = Player.LastShow(player.Run("wait 1; tap StartBattle; wait 3; tap Continue; wait 15; show"));
+                var fight = Player.LastShow(player.Run("wait 1; tap StartBattle; wait 3; tap Continue; wait 15; show; wait 15; show"));
+                // Skeletons strike the village from about 14 s: at 30 s, 659.1 of walls keep about 0.7 of it, 300 about 0.4.
+                Assert.True(float.Parse(fight.Single(l => l.StartsWith("Canvas/VillageHealthBar [fill ")).Substring(30, 4), System.Globalization.CultureInfo.InvariantCulture) > 0.55f, string.Join("\n", fight));
                 Assert.Contains(fight, l => l.StartsWith("Canvas/ScoreText: ") && l.EndsWith(" / 45"));
                 Assert.Contains("Canvas/ButtonsPanel/Deceleration/Count: 3", fight);
                 Assert.DoesNotContain(fight, l => l.StartsWith("Canvas/ButtonsPanel/PlayerRage"));

@@ -189,10 +189,6 @@ namespace Assets.Scripts
             Transform transform = boss.transform.GetChild(0);
             _bossInstance = transform.GetComponent<Boss>();
             EnemyUnits.Add(GetAttackPount(transform.gameObject));
-
-            // The main player unit's max health is tied to the boss: a boss with 300 health gives
-            // the main unit 100.
-            GetPlayerMainUnit().SetMaxHealth(_bossInstance.Health / 3f);
         }
 
         public void SetBossCallState()
