@@ -63,6 +63,7 @@ namespace Example
                 Stats(u, 25, 1, 1, 1.8f, 3f, price: 20, cooldown: 8, clip: 1);
                 u.Mind = 4;
                 u.MindIncStep = 1;
+                u.Regeneration = 2;
                 u.AttackType = AttackType.TargetEffect;
                 Unlock(u, 300, 1, 0);
             }, "Mind", "Power", "Regeneration", "Cooldown"));
@@ -149,6 +150,8 @@ namespace Example
             u.CooldownTime = cooldown;
             u.ClipSize = clip;
             u.EfficiencyKoef = price / 5f;
+            // What an opponent earns for killing it in the two-player fight.
+            u.ScoreByKilling = price / 2;
             u.HealthIncStep = health / 10;
             u.PowerIncStep = power / 10;
             u.DexterityIncStep = 0.1f;

@@ -59,12 +59,13 @@ namespace Game.Tests
             {
                 player.Run(Play.FirstFightWon);
                 var output = player.Run("wait 1; tap TakeReward; wait 1; tap AddMoney; tap Upgrades; wait 1; tap UpgradeMonk; wait 1; tap UnlockButton; wait 0.5; " +
-                    "tap CloseButton; wait 1; tap Back; wait 1; tap StartBattle; wait 3; tap Continue; wait 12; tap UnitPeasant; tap UnitPeasant; wait 3; tap UnitMonk; " +
+                    "tap UpgradeParamPanel(Clone)[2]/UpgradeButton; show; tap CloseButton; wait 1; tap Back; wait 1; tap StartBattle; wait 3; tap Continue; wait 12; tap UnitPeasant; tap UnitPeasant; wait 3; tap UnitMonk; " +
                     string.Concat(Enumerable.Repeat("wait 0.5; show; ", 12)));
                 var peasants = output.Split("scene GameGood").Skip(1)
                     .Select(show => show.Split('\n').Where(l => l.StartsWith("field Peasant player"))
                         .Select(l => float.Parse(l.Split(' ')[5].Split('/')[0], System.Globalization.CultureInfo.InvariantCulture)).ToArray())
                     .ToArray();
+                Assert.Contains("| Regeneration: <color=green>2.04</color> |", output);
                 Assert.Contains("field Monk player", output);
                 Assert.True(Enumerable.Range(1, peasants.Length - 1).Any(k => peasants[k].Zip(peasants[k - 1], (now, before) => now > before).Any(b => b)), output);
             }
@@ -75,8 +76,9 @@ namespace Game.Tests
         {
             using (var player = new Player())
             {
-                var output = player.Run(Play.FirstFightWon + "; show; tap MenuButton; wait 1; tap ContinueButton; wait 2; tap TakeReward; wait 1; show");
-                var end = output.Split("scene ").Reverse().Skip(1).First().Split('\n');
+                var output = player.Run(Play.FirstFightWon + "; show; tap MenuButton; wait 1; show; tap ContinueButton; wait 2; tap TakeReward; wait 1; show");
+                var end = output.Split("scene ").Reverse().Skip(2).First().Split('\n');
+                Assert.Contains("Canvas/StoryPanel(Clone)/Text: The enemy fell back, but new hordes come out of the forest.", output.Split("scene ").Reverse().Skip(1).First());
                 Assert.Contains("Canvas/EndGamePanel(Clone)/Text: Victory", end);
                 Assert.Contains("Canvas/EndGamePanel(Clone)/LevelBonus: 135", end);
                 Assert.Contains("Canvas/EndGamePanel(Clone)/PerfectVictory: 30", end);
@@ -113,17 +115,6 @@ namespace Game.Tests
                 var menu = Player.LastShow(output);
                 Assert.Contains("Canvas/Stars: 0", menu);
                 Assert.DoesNotContain("Canvas/MainPage/LevelDown [button] interactable", menu);
-            }
-        }
-
-        [Fact]
-        public void TheStoryPanelOfTheUnlockingVictoryLeadsToTheMenu()
-        {
-            using (var player = new Player())
-            {
-                var output = player.Run(Play.FirstFightWon + "; tap MenuButton; wait 1; show; tap ContinueButton; wait 2; show");
-                Assert.Contains("Canvas/StoryPanel(Clone)/Text: The enemy fell back, but new hordes come out of the forest.", output);
-                Assert.Contains("scene MainMenu", Player.LastShow(output)[0]);
             }
         }
 
