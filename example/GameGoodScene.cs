@@ -108,9 +108,10 @@ namespace Example
                 UnitButton(buttons.transform, i);
             }
             PotatoBag(buttons.transform, prefabs.ScoreIncTextEffect);
-            AreaEffect<DeacelerationAreaEffectButton>(buttons.transform, "Deceleration", prefabs.AreaSelector);
-            AreaEffect<PlayerRageAreaEffectButton>(buttons.transform, "PlayerRage", prefabs.AreaSelector);
-            AreaEffect<DiscordAreaEffectButton>(buttons.transform, "Discord", prefabs.AreaSelector);
+            // Each cooldown is the longest effect time of StaticParams' table, so a use ends before the next.
+            AreaEffect<DeacelerationAreaEffectButton>(buttons.transform, "Deceleration", prefabs.AreaSelector, 17);
+            AreaEffect<PlayerRageAreaEffectButton>(buttons.transform, "PlayerRage", prefabs.AreaSelector, 20);
+            AreaEffect<DiscordAreaEffectButton>(buttons.transform, "Discord", prefabs.AreaSelector, 38);
             Ads(canvas.transform, prefabs.ScoreIncTextEffect);
             if (IsTestMode)
             {
@@ -232,7 +233,7 @@ namespace Example
             button.onClick.AddPersistentListener((UnityEngine.Events.UnityAction)bag.OnClick);
         }
 
-        private static void AreaEffect<T>(Transform panel, string name, GameObject areaSelector) where T : AreaEffectButton
+        private static void AreaEffect<T>(Transform panel, string name, GameObject areaSelector, float cooldown) where T : AreaEffectButton
         {
             var background = Kit.Picture(name + "Background", panel);
             var go = Kit.Ui(name, panel);
@@ -240,7 +241,7 @@ namespace Example
             var button = go.Add<Button>();
             var effect = go.Add<T>();
             effect.BackgroundImage = background;
-            effect.CooldownTime = 10;
+            effect.CooldownTime = cooldown;
             effect.AreaSelector = areaSelector;
             effect.BlockImage = Kit.Picture("Block", go.transform);
             effect.BlockImage.gameObject.SetActive(false);
