@@ -153,12 +153,12 @@ namespace Example
         }
 
         /// <summary>The panel of a common upgrade or of the potato bags.</summary>
-        public static GameObject CommonUpgradePanel()
+        public static GameObject CommonUpgradePanel(string upgradeName)
         {
             var go = Kit.Ui("CommonUpgradePanel", null, 0, 0, 800, 600);
             go.Add<UpgradeCommonPanelScript>();
             Kit.PanelAnimator(go, "CommonUpgradePanelAnimState", "ClosePanel");
-            Kit.Label("UpgradeName", go.transform);
+            Kit.Label("UpgradeName", go.transform, upgradeName);
             Kit.Picture("UpgradeIcon", go.transform);
             Kit.Label("UpgradeDescription", go.transform);
             Kit.Label("ParamsValue", go.transform);
@@ -188,7 +188,7 @@ namespace Example
         public static UpgradeCommonButton UpgradeButtons(Transform page, int[] maxMoneyByLevel)
         {
             var unitPanel = Engine.Prefab(UnitUpgradePanel);
-            var commonPanel = Engine.Prefab(CommonUpgradePanel);
+            var commonPanel = Engine.Prefab(() => CommonUpgradePanel(""));
             foreach (var unit in Units.Player)
             {
                 var go = Kit.Ui("Upgrade" + unit.name, page).Tagged("UpgradeButton");
@@ -210,7 +210,8 @@ namespace Example
             var bags = Kit.Ui("BuyPotatoes", page);
             bags.Add<Image>();
             bags.Add<Button>();
-            bags.Add<BuyPotatnoButton>().UpgradePanel = commonPanel;
+            // BuyPotatnoButton sets no UpgradeName: the bags' panel carries its name.
+            bags.Add<BuyPotatnoButton>().UpgradePanel = Engine.Prefab(() => CommonUpgradePanel("Potato bags"));
             Kit.Label("Text", bags.transform, "Potato bags");
             return scoreIncrease;
         }
