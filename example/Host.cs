@@ -26,6 +26,7 @@ namespace Example
             {
                 _registered = true;
                 Units.Build();
+                UnityEngine.SocialPlatforms.Local.LowerIsBetter.Add(Leaderboards.GetFastest());
                 Engine.RegisterScene("MainMenu", MainMenuScene.Build);
                 Engine.RegisterScene("GameGood", GameGoodScene.Build);
                 Engine.RegisterScene("Multiplaer", MultiplaerScene.Build);

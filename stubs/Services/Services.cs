@@ -48,11 +48,14 @@ namespace UnityEngine.SocialPlatforms
 
     /// <summary>
     /// A local player signs in unless PLAY_GAMES_OFFLINE is set; each board keeps its best score in
-    /// memory, and showing the boards prints them.
+    /// memory, the lowest on a board set lower-is-better, and showing the boards prints them.
     /// </summary>
     public class Local : ISocialPlatform, ILocalUser
     {
         private readonly Dictionary<string, long> _boards = new Dictionary<string, long>();
+
+        /// <summary>The boards whose setting is lower-is-better, as the service's board settings hold it.</summary>
+        public static readonly HashSet<string> LowerIsBetter = new HashSet<string>();
 
         public bool authenticated { get; private set; }
 
@@ -70,7 +73,7 @@ namespace UnityEngine.SocialPlatforms
 
         public void ReportScore(long score, string board, Action<bool> callback)
         {
-            if (!_boards.TryGetValue(board, out var best) || score > best)
+            if (!_boards.TryGetValue(board, out var best) || (LowerIsBetter.Contains(board) ? score < best : score > best))
             {
                 _boards[board] = score;
             }

@@ -66,12 +66,18 @@ namespace Game.Tests
             using (var player = new Player())
             {
                 var first = player.Run(Play.FirstFightWon + "; tap MenuButton; wait 1; tap ContinueButton; wait 2; tap TakeReward; tap Leaderboards");
-                var fastest = Board(first, "YOUR_FASTEST_LEADERBOARD_ID");
-                Assert.Equal(fastest, Board(first, "YOUR_TIME_IN_FIGHTS_LEADERBOARD_ID"));
-                Assert.Equal(fastest, Board(first, "YOUR_LONGEST_LEADERBOARD_ID"));
+                var time = Board(first, "YOUR_TIME_IN_FIGHTS_LEADERBOARD_ID");
+                Assert.Equal(time, Board(first, "YOUR_FASTEST_LEADERBOARD_ID"));
+                Assert.Equal(time, Board(first, "YOUR_LONGEST_LEADERBOARD_ID"));
                 Assert.True(Board(first, "YOUR_HIGH_SCORE_LEADERBOARD_ID") > 0);
-                var second = player.Run("wait 1; tap StartBattle; wait 3; tap Continue; wait 3; " + Play.SendUnits(60) + "tap MenuButton; wait 2; tap Leaderboards");
-                Assert.True(Board(second, "YOUR_TIME_IN_FIGHTS_LEADERBOARD_ID") > fastest + Board(second, "YOUR_FASTEST_LEADERBOARD_ID") - 1000);
+                // Two more wins in one run, the second slower: the time in fights adds up, the fastest board keeps the first.
+                var prints = player.Run("wait 1; tap LevelDown; tap StartBattle; wait 3; tap Continue; " + Play.SendUnits(60) + "tap MenuButton; wait 2; tap Leaderboards; " +
+                    "tap LevelDown; tap StartBattle; wait 3; tap Continue; wait 20; " + Play.SendUnits(60) + "tap MenuButton; wait 2; tap Leaderboards").Split("Leaderboards:");
+                var fast = Board(prints[1], "YOUR_TIME_IN_FIGHTS_LEADERBOARD_ID") - time;
+                var slow = Board(prints[2], "YOUR_TIME_IN_FIGHTS_LEADERBOARD_ID") - time - fast;
+                Assert.True(fast < slow, prints[2]);
+                Assert.InRange(Board(prints[2], "YOUR_FASTEST_LEADERBOARD_ID"), fast - 5, fast + 5);
+                Assert.InRange(Board(prints[2], "YOUR_LONGEST_LEADERBOARD_ID"), slow - 5, slow + 5);
             }
         }
 
