@@ -251,17 +251,10 @@ namespace GooglePlayGames.BasicApi.Multiplayer
     {
     }
 
-    public class Participant
-    {
-    }
-
     public interface RealTimeMultiplayerListener
     {
-        void OnRoomSetupProgress(float percent);
         void OnRoomConnected(bool success);
         void OnLeftRoom();
-        void OnParticipantLeft(Participant participant);
-        void OnPeersConnected(string[] participantIds);
         void OnPeersDisconnected(string[] participantIds);
         void OnRealTimeMessageReceived(bool isReliable, string senderId, byte[] data);
     }

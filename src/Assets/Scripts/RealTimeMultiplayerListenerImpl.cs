@@ -17,10 +17,6 @@ namespace Assets.Scripts
             _gameScope = gameScope;
         }
 
-        public void OnRoomSetupProgress(float percent)
-        {
-        }
-
         public void OnRoomConnected(bool success)
         {
             if (success)
@@ -40,14 +36,6 @@ namespace Assets.Scripts
             {
                 _gameScope.EndGame(true);
             }
-        }
-
-        public void OnParticipantLeft(Participant participant)
-        {
-        }
-
-        public void OnPeersConnected(string[] participantIds)
-        {
         }
 
         public void OnPeersDisconnected(string[] participantIds)
