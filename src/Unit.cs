@@ -1474,9 +1474,9 @@ public class Unit : MonoBehaviour, ITarget
 
     public virtual NullableFloat GetMoveTarget()
     {
-        if (_inDiscord && GetApponents().Any())
+        var apponents = GetApponents();
+        if (_inDiscord && apponents.Any())
         {
-            var apponents = GetApponents();
             // The search starts from the first entry; a unit with no one to fight keeps its usual target.
             ITarget nearestApponnet = apponents.FirstOrDefault();
             float nearestApponentDistance = Math.Abs(_currentPosition.x - nearestApponnet.GetCurrentPosition().x);
