@@ -27,11 +27,7 @@ namespace Example
 
             var money = Panels.Counters(canvas);
 
-            var initializer = Kit.Obj("GameInitializer").Add<GameInitializer>();
-            initializer.UnitsToUnlock.Add(Units.Player[0]);
-            initializer.UnitsToUnlock.Add(Units.Player[1]);
-            initializer.AllGoodUnits = Units.Player;
-
+            // Menu.Awake sets the single-player mode before GameInitializer.Awake unlocks the first units.
             var menuObject = Kit.Obj("Menu").Tagged("Menu");
             Kit.Music(menuObject, "MenuMusic");
             menuObject.Add<ScreenFader>();
@@ -39,6 +35,11 @@ namespace Example
             menu.Canvas = canvas;
             menu.GoldStar = new Sprite { name = "GoldStar" };
             menu.SilverStar = new Sprite { name = "SilverStar" };
+
+            var initializer = Kit.Obj("GameInitializer").Add<GameInitializer>();
+            initializer.UnitsToUnlock.Add(Units.Player[0]);
+            initializer.UnitsToUnlock.Add(Units.Player[1]);
+            initializer.AllGoodUnits = Units.Player;
 
             var page = mainPage.transform;
             Kit.Button("StartBattle", page, "Battle", menu.StartBattle);

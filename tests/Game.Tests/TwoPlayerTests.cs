@@ -31,6 +31,10 @@ namespace Game.Tests
                     Assert.Contains(b.Output.Split('\n'), l => l.StartsWith("field Peasant enemy") && l.Contains("health 33/33"));
                     // The tier's units stay in the two-player progress: back in the menu, A's Monk is still locked.
                     Assert.Contains("UnlockPanel/UnlockButton", a.Show("tap MenuButton; wait 3; tap TakeReward; wait 1; tap Upgrades; wait 1; tap UpgradeMonk; wait 1"));
+                    // B's very first start was this scene: its first single-player fight still offers the starter units.
+                    var fight = b.Show("tap MenuButton; wait 3; tap StartBattle; wait 3; tap Continue; wait 1");
+                    Assert.Contains("Canvas/ButtonsPanel/UnitPeasant", fight);
+                    Assert.Contains("Canvas/ButtonsPanel/UnitSpearman", fight);
                 }
             }
         }
