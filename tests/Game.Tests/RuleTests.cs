@@ -37,13 +37,14 @@ namespace Game.Tests
             received.Parse(MessageHelper.GetUnitHealthMessage(17, 3f));
             received.Parse(MessageHelper.GetDecelerationMessage(4, 30f, 2f));
             received.Parse(MessageHelper.GetSelectTargetMessage(5, new[] { "7", "8" }));
+            received.Parse(MessageHelper.GetSelectTargetMessage(6, new string[0]));
             received.Parse(MessageHelper.GetDieMessage(9));
             received.Parse(MessageHelper.GetTerminateTurnMessage(3));
             received.Parse(MessageHelper.GetAreaEffectMessage(AreaEffectType.DiscordAreaEffect, 2, -1f));
             received.Parse(MessageHelper.GetSurrenderMessage());
             Assert.Equal(new[]
             {
-                $"create 2 {0.25f} {-0.5f} 123456 {6.5f} 17", $"damage 0 {12.5f}", "health 17 3", "deceleration 4 30 2", "targets 5 7,8",
+                $"create 2 {0.25f} {-0.5f} 123456 {6.5f} 17", $"damage 0 {12.5f}", "health 17 3", "deceleration 4 30 2", "targets 5 7,8", "targets 6 ",
                 "die 9", "turn 3", $"area DiscordAreaEffect 2 {-1f}", "surrender"
             }, received.Calls);
         }

@@ -9,10 +9,13 @@ namespace Game.Tests
         public void TwoCopiesPlayAFightToAWinnerAndALoser()
         {
             using (var player = new Player())
+            using (var other = new Player())
             {
                 player.Run("wait 1");
+                // B writes a decimal comma: the messages still carry the same numbers.
+                other.Environment["LC_ALL"] = "de_DE.UTF-8";
                 using (var a = new Session(player, "Multiplaer"))
-                using (var b = new Session("Multiplaer", a.Port))
+                using (var b = new Session(other, "Multiplaer", a.Port))
                 {
                     a.Type("wait 0.5; tap Tier0; wait 0.5; tap UpgradePeasant; wait 0.5; tap UpgradeParamPanel(Clone)[0]/UpgradeButton; tap CloseButton; wait 0.5; tap QuickGame");
                     b.Type("wait 0.5; tap Tier0; wait 0.5; tap QuickGame");

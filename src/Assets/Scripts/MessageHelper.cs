@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using Assets.Scripts.Repository;
 using static SaveModel;
@@ -25,17 +26,15 @@ namespace Assets.Scripts
             var unitIndex = 0;
             foreach (var unit in unlockedUnits)
             {
-                var strategiesNamesWithLevel = new List<string>();
+                var strategiesNamesWithLevel = new List<string> { (unitIndex++).ToString() };
                 foreach (var updateStrategyModel in unit.Value.UpdateStrategies)
                 {
                     strategiesNamesWithLevel.Add(updateStrategyModel.Name + ";" + updateStrategyModel.Level);
                 }
 
-                // With no strategies this still appends an index followed by a trailing empty
-                // field, so the field count per unit is 1 + 2 per strategy. Example: two
-                // strategies give 5 fields.
-                message += ";" + (unitIndex++) + ";" +
-                           string.Join(";", strategiesNamesWithLevel.ToArray());
+                // The index leads the unit's fields, so the field count per unit is 1 + 2 per
+                // strategy. Example: two strategies give 5 fields, and none gives 1.
+                message += ";" + string.Join(";", strategiesNamesWithLevel.ToArray());
             }
             message +=
                 ";" + Repository.Repository.GetDecelerationAreaEffectLevel() +
@@ -64,29 +63,28 @@ namespace Assets.Scripts
 
         public static byte[] GetCreateUnitMessage(int index, float z, float speed, float randomizer, float createTime, int id)
         {
-            // Floats are formatted with the current culture; a comma decimal separator on one side
-            // would make the opponent's Single.Parse fail or misread the value.
-            string message = ((int)MessagType.CreateUnit) + ";" + index + ";" + z + ";" + speed + ";" + randomizer + ";" + createTime + ";" + id;
+            // Floats travel in the invariant culture, so both sides read them alike whatever their
+            // decimal separator.
+            string message = ((int)MessagType.CreateUnit) + ";" + index + ";" + z.ToString(CultureInfo.InvariantCulture) + ";" + speed.ToString(CultureInfo.InvariantCulture) + ";" + randomizer.ToString(CultureInfo.InvariantCulture) + ";" + createTime.ToString(CultureInfo.InvariantCulture) + ";" + id;
             return UTF8Encoding.ASCII.GetBytes(message);
         }
 
         public static byte[] GetUnitHealthMessage(int id, float damage)
         {
-            string message = ((int)MessagType.DecreaseHealth) + ";" + id + ";" + damage;
+            string message = ((int)MessagType.DecreaseHealth) + ";" + id + ";" + damage.ToString(CultureInfo.InvariantCulture);
             return UTF8Encoding.ASCII.GetBytes(message);
         }
 
         public static byte[] GetSelectTargetMessage(int id, string[] ids)
         {
-            // With an empty ids array the message ends in a trailing ';', which parses back as one
-            // empty field and fails Int32.Parse.
-            string message = ((int)MessagType.SelectTargets) + ";" + id + ";" + string.Join(";", ids);
+            // With an empty ids array no separator follows the id, so no empty field is parsed.
+            string message = ((int)MessagType.SelectTargets) + ";" + id + (ids.Length > 0 ? ";" : "") + string.Join(";", ids);
             return UTF8Encoding.ASCII.GetBytes(message);
         }
 
         public static byte[] GetAreaEffectMessage(AreaEffectType areaEffectType, int level, float y)
         {
-            string message = ((int)MessagType.AreaEffect).ToString() + ";" + (int)areaEffectType + ";" + level + ";" + y;
+            string message = ((int)MessagType.AreaEffect).ToString() + ";" + (int)areaEffectType + ";" + level + ";" + y.ToString(CultureInfo.InvariantCulture);
             return UTF8Encoding.ASCII.GetBytes(message);
         }
 
@@ -113,12 +111,12 @@ namespace Assets.Scripts
             {
                 case MessagType.CreateUnit:
                     int index = Int32.Parse(messageArray[1]);
-                    float z = Single.Parse(messageArray[2]);
-                    float speed = Single.Parse(messageArray[3]);
+                    float z = Single.Parse(messageArray[2], CultureInfo.InvariantCulture);
+                    float speed = Single.Parse(messageArray[3], CultureInfo.InvariantCulture);
                     // Parsed as an int although the sender writes a float, so a randomizer with a
                     // fractional part fails here.
                     int randomizer = Int32.Parse(messageArray[4]);
-                    float createTime = Single.Parse(messageArray[5]);
+                    float createTime = Single.Parse(messageArray[5], CultureInfo.InvariantCulture);
                     int id = Int32.Parse(messageArray[6]);
 
                     createUnitAction(index, z, speed, randomizer,createTime, id);
@@ -126,20 +124,20 @@ namespace Assets.Scripts
                 case MessagType.AreaEffect:
                     AreaEffectType areaEffectType = (AreaEffectType)Int32.Parse(messageArray[1]);
                     int level = Int32.Parse(messageArray[2]);
-                    float y = Single.Parse(messageArray[3]);
+                    float y = Single.Parse(messageArray[3], CultureInfo.InvariantCulture);
 
                     areaEffectAction(areaEffectType, level, y);
                     break;
                 case MessagType.MakeDamage:
                     int damageUnitId = Int32.Parse(messageArray[1]);
-                    float damagePoints = Single.Parse(messageArray[2]);
+                    float damagePoints = Single.Parse(messageArray[2], CultureInfo.InvariantCulture);
 
                     makeDamageAction(damageUnitId, damagePoints);
                     break;
                 case MessagType.MakeDeaDeceleration:
                     int deacelerationUnitId = Int32.Parse(messageArray[1]);
-                    float deaceleration = Single.Parse(messageArray[2]);
-                    float deacelerationDuration = Single.Parse(messageArray[3]);
+                    float deaceleration = Single.Parse(messageArray[2], CultureInfo.InvariantCulture);
+                    float deacelerationDuration = Single.Parse(messageArray[3], CultureInfo.InvariantCulture);
 
                     makeDeacelerationAction(deacelerationUnitId, deaceleration, deacelerationDuration);
                     break;
@@ -147,7 +145,7 @@ namespace Assets.Scripts
                     surrenderAction();
                     break;
                 case MessagType.DecreaseHealth:
-                    changeHealthAction(Int32.Parse(messageArray[1]), Single.Parse(messageArray[2]));
+                    changeHealthAction(Int32.Parse(messageArray[1]), Single.Parse(messageArray[2], CultureInfo.InvariantCulture));
                     break;
                 case MessagType.UnitDie:
                     dieUnit(Int32.Parse(messageArray[1]));
@@ -219,13 +217,13 @@ namespace Assets.Scripts
 
         public static byte[] GetDamageMessage(int id, float damage)
         {
-            string message = ((int)MessagType.MakeDamage) + ";" + id + ";" + damage;
+            string message = ((int)MessagType.MakeDamage) + ";" + id + ";" + damage.ToString(CultureInfo.InvariantCulture);
             return UTF8Encoding.ASCII.GetBytes(message);
         }
 
         public static byte[] GetDecelerationMessage(int id, float deaceleration, float deacelerationDuration)
         {
-            string message = ((int)MessagType.MakeDeaDeceleration) + ";" + id + ";" + deaceleration + ";" + deacelerationDuration;
+            string message = ((int)MessagType.MakeDeaDeceleration) + ";" + id + ";" + deaceleration.ToString(CultureInfo.InvariantCulture) + ";" + deacelerationDuration.ToString(CultureInfo.InvariantCulture);
             return UTF8Encoding.ASCII.GetBytes(message);
         }
 
