@@ -735,8 +735,15 @@ namespace Assets.Scripts
 
         private void MakeDeaceleration(int id, float deaceleration, float deacelerationDuration)
         {
-            // The id is ignored, and the slowdown always hits the player's base.
-            GetAttackPount(PlayerAttackPoint).DecreaseSpeed(deaceleration, deacelerationDuration);
+            // Id 0 means the player's base; any other id is a known player unit.
+            if (id == 0)
+            {
+                GetAttackPount(PlayerAttackPoint).DecreaseSpeed(deaceleration, deacelerationDuration);
+            }
+            else if (ObjectPooler.AllPlayerUnits.ContainsKey(id))
+            {
+                ObjectPooler.AllPlayerUnits[id].DecreaseSpeed(deaceleration, deacelerationDuration);
+            }
         }
 
         private void UseEnemyAreaEffect(AreaEffectType areaEffectType, int level, float y)
