@@ -131,8 +131,9 @@ namespace Assets.Scripts
                 Unit unit;
                 if (objectPool[i].Count == 0)
                 {
-                     // Units created here are not added to AllEnemyUnits or AllPlayerUnits.
+                     // Units created here join the id lookup of their side, as pooled ones do.
                      unit = _unitCreator.Create(isPlayer, enemy, unitStartPoint, id ?? _gameScope.GetNextId(), i);
+                     (isPlayer ? AllPlayerUnits : AllEnemyUnits)[unit.Id] = unit;
                 }
                 else
                 {
