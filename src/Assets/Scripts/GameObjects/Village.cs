@@ -43,9 +43,9 @@ namespace Assets.Scripts.GameObjects
 
         void Update()
         {
-            // Checked every frame, and the match ends once health is exactly zero: a defeat when
+            // Checked every frame, and the match ends once health is zero or below: a defeat when
             // this is the player's village, a victory when it is the opponent's.
-            if (CurrentHealth == 0)
+            if (CurrentHealth <= 0)
             {
                 _gameScope.EndGame(!IsPlayer);
             }
