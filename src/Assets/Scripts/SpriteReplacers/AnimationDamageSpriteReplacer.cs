@@ -26,10 +26,9 @@ namespace Assets.Scripts.SpriteReplacers
 
             for (int i = 0; i < DamageSteps.Length - 1; i++)
             {
-                // Bounds are strict on both sides, so damage equal to a step, below the first step
-                // or at or above the last matches no band. _spriteCollection then stays null and
-                // the Set*Sprite calls fail.
-                if (damage > DamageSteps[i] && damage < DamageSteps[i + 1])
+                // Damage on a step belongs to the band above it; damage below the first step takes
+                // the first band, and damage at or above the last step takes the last band.
+                if (damage < DamageSteps[i + 1] || i == DamageSteps.Length - 2)
                 {
                     _spriteCollection = SpriteCollections[i];
                     _spriteCount = SpriteCollections[i].Sprites.Length;
