@@ -61,7 +61,10 @@ namespace Assets.Scripts.UI
         public void ClosePanel()
         {
             MenuSwithcer.GetInstance().CloseSettings();
-            _menu.UpgradePanelOpened = false;
+            if (_menu != null)
+            {
+                _menu.UpgradePanelOpened = false;
+            }
             Destroy(transform.gameObject);
         }
 
