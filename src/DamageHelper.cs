@@ -60,7 +60,7 @@ public class DamageHelper
 		{
 			delta = targetArmor;
 		}
-		return 0;
+		return delta;
 	}
 
 	private static float CalculateDamage(float damage, float targetArmor, float targetHealth, float targetMaxHealth, float restoredHealth)
