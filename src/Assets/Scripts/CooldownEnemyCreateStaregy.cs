@@ -343,11 +343,11 @@ namespace Assets.Scripts
             }
 
             // Past the end of the array, the factor grows linearly along the last step. For
-            // example, with [1, 1.5], wave 3 gives 1.5 + 0.5 * 2 = 2.5. This needs at least two
-            // entries; one entry throws here.
+            // example, with [1, 1.5], wave 3 gives 1.5 + 0.5 * 2 = 2.5. With one entry there is
+            // no step, and the factor stays at that entry.
             if (_wavesNum > _wavesKoefs.Length - 1)
             {
-                var pre = _wavesKoefs[_wavesKoefs.Length - 2];
+                var pre = _wavesKoefs[Math.Max(_wavesKoefs.Length - 2, 0)];
                 var last = _wavesKoefs[_wavesKoefs.Length - 1];
                 return last + (last - pre) * ((float)_wavesNum - (_wavesKoefs.Length - 1));
             }
