@@ -663,8 +663,9 @@ namespace Assets.Scripts
             else
             {
                 // A replay of an older level never gets the level bonus again; only a perfect win
-                // pays the difference between the 1.1 and 0.9 factors.
-                if (IsPerfectVictory())
+                // on a level not yet stored as perfect pays the difference between the 1.1 and
+                // 0.9 factors.
+                if (IsPerfectVictory() && !isPreviousTurnPerfect)
                 {
                     return new ScoreModel
                     {
