@@ -25,11 +25,11 @@ public class DamageSpriteReplacer : SpriteReplacerBase
                 return;
             }
 
-            // Damage exactly on a step misses every band and falls through to the last sprite. For
-            // example, with steps 10, 20, 30, damage 20 gets Sprites[2], not Sprites[1].
+            // Damage exactly on a step belongs to the band above it. For example, with steps 10,
+            // 20, 30, damage 20 gets Sprites[1], and damage 30 or more the last sprite.
             for (int i = 0; i < DamageSteps.Length - 1; i++)
             {
-                if (damage > DamageSteps[i] && damage < DamageSteps[i + 1])
+                if (damage >= DamageSteps[i] && damage < DamageSteps[i + 1])
                 {
                     ChangeSprite(i);
                     return;
