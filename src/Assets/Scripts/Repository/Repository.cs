@@ -358,12 +358,14 @@ namespace Assets.Scripts.Repository
         }
 
         /// <summary>
-        /// Deletes every PlayerPrefs entry for both modes. The in-memory _units and _levels caches
-        /// stay as they were.
+        /// Deletes every PlayerPrefs entry for both modes, and empties the in-memory _units and
+        /// _levels caches with them.
         /// </summary>
         public static void Clear()
         {
             PlayerPrefs.DeleteAll();
+            InitSaveModel();
+            InitLevelSaveModel();
         }
 
         private const string IsFirstStart = "IsFirstStart";
