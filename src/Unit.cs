@@ -531,11 +531,10 @@ public class Unit : MonoBehaviour, ITarget
             CheckPlayerRageAreaEffect();
             HideHealthBarIfNeed();
 
-            // Reaching this point with _isDead set and no destroy request means the unit was
-            // brought back while marked dead, so it is revived into moving. This happens before
-            // the health check below, so a unit still at zero health goes through DieMode again on
-            // the same pass.
-            if (_isDead && !_readyToDestroy)
+            // Reaching this point with _isDead set, health above zero and no destroy request
+            // means the unit was brought back while marked dead, so it is revived into moving. A
+            // unit still at zero health stays dead until its death animation asks to destroy it.
+            if (_isDead && !_readyToDestroy && CurrentHealth > 0)
             {
                 _isDead = false;
                 ActionType = ActionType.Move;
@@ -1026,7 +1025,7 @@ public class Unit : MonoBehaviour, ITarget
         var apponents = GetApponents();
         foreach (var unit in apponents)
         {
-            if (unit == null || unit.GetCurrentHealth() == 0) { continue; }
+            if (unit == null || unit.GetCurrentHealth() <= 0) { continue; }
 
             bool inAttackDistance = InAttackDistance(unit);
             // The passed target is excluded from the search, so a boss being rotated out can only
@@ -1308,7 +1307,7 @@ public class Unit : MonoBehaviour, ITarget
     {
         // _deadHealth is the threshold below which a unit counts as dead; 0.01 keeps float
         // remainders from leaving a unit alive.
-        if (ActionType != ActionType.Attack && CurrentHealth >= _deadHealth)
+        if (ActionType != ActionType.Fight && CurrentHealth >= _deadHealth)
         {
             SetAnimatorState(ActionType.Fight, _fightSpeedWithEffects);
         }
@@ -1632,7 +1631,7 @@ public class Unit : MonoBehaviour, ITarget
         // more than 0.001; repeating the same slow does not refresh its duration. The stored
         // percentage is reduced by this unit's own Power, so with deceleration 40 and Power 10 the
         // speed drops by 30%.
-        if (_decelerationTime <= 0 || (_decelerationTime > 0 && Math.Abs(_speedDeceleration - deceleration) > 0.001f))
+        if (_decelerationTime <= 0 || (_decelerationTime > 0 && Math.Abs(_speedDeceleration - (deceleration - Power)) > 0.001f))
         {
             _decelerationTime = decelerationDuration;
             _speedDeceleration = deceleration - Power;
@@ -1706,12 +1705,11 @@ public class Unit : MonoBehaviour, ITarget
         }
 
         // When the unit stands in two or more slowing areas, the first matching area's value is
-        // divided by the count of all slowing areas on the field, not only by the ones that
-        // contain the unit. With three areas, two of them covering the unit and the first value
-        // 0.6, the factor is 0.2.
+        // divided by the count of the areas that contain the unit. With three areas, two of them
+        // covering the unit and the first value 0.6, the factor is 0.3.
         if (deacelerationsCalcCount > 1)
         {
-            deacelerationKoef = deacelerationKoef / deaceletationCount;
+            deacelerationKoef = deacelerationKoef / deacelerationsCalcCount;
         }
 
         return deacelerationKoef;
