@@ -135,7 +135,7 @@ public class Boss : MonoBehaviour, ITarget
         if (ActionType != ActionType.Move)
         {
             ActionType = ActionType.Move;
-            _animator.SetInteger(StateAnimatorVariable, 2);
+            _animator.SetInteger(StateAnimatorVariable, (int)ActionType.Move);
         }
 
         float finishPointX = GetFinishPointX();
@@ -157,7 +157,7 @@ public class Boss : MonoBehaviour, ITarget
         {
             _isInTheBossPoint = true;
             ActionType = ActionType.Stay;
-            _animator.SetInteger(StateAnimatorVariable, 1);
+            _animator.SetInteger(StateAnimatorVariable, (int)ActionType.Stay);
             if (Repository.GetIsTutorialComplete())
             {
                 _gameScope.GameCanPlay();
@@ -183,13 +183,12 @@ public class Boss : MonoBehaviour, ITarget
 
     public void SetBossCallState()
     {
-        int speedParam = 0;
-        _animator.SetInteger(StateAnimatorVariable, speedParam);
+        _animator.SetInteger(StateAnimatorVariable, (int)ActionType.BossCall);
     }
 
     public void SetStayState()
     {
-        _animator.SetInteger(StateAnimatorVariable, 1);
+        _animator.SetInteger(StateAnimatorVariable, (int)ActionType.Stay);
     }
 
     public void DecreaseCurrentHealth(float damage)
