@@ -70,15 +70,15 @@ public class Boss : MonoBehaviour, ITarget
             var item = levelUpBossHpDistribution[i];
             var levelTo = item.Key;
             var koef = item.Value;
-            var oldItem = i == 0 ? 0 : levelUpBossHpDistribution[i - 1].Key;
+            var oldLevelTo = i == 0 ? 0 : levelUpBossHpDistribution[i - 1].Key;
             if (playerLevel >= levelTo)
             {
-                var diff = i == 0 ? 0 : levelTo - oldItem;
+                var diff = i == 0 ? 0 : levelTo - oldLevelTo;
                 bossHpCoef += levelUpBossKoef * koef * diff;
             }
             else
             {
-                var diff = i == 0 ? playerLevel : playerLevel - oldItem;
+                var diff = i == 0 ? playerLevel : playerLevel - oldLevelTo;
                 var oldKoef = i == 0 ? 1 : koef;
                 bossHpCoef += levelUpBossKoef * oldKoef * diff;
             }
