@@ -102,7 +102,7 @@ public class Healer : Unit
             }
         }
         // Stands 2 units behind the unit furthest along x, on the side opposite its direction.
-        float position = minHelthAppoint.GetCurrentPosition().x - (2 * (int)GetOperationSignByPlayer());
+        float position = minHelthAppoint.GetCurrentPosition().x - (2 * GetOperationSignByPlayer());
         // A null result means the healer is already in place and should not move.
         return position == _currentPosition.x ? null : new NullableFloat(Math.Max(position, playerRetreatPoint));
     }
