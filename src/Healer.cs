@@ -91,18 +91,18 @@ public class Healer : Unit
     {
         //отходим назад, пытаемся передать удар
         float maxPostion = float.MinValue;
-        ITarget minHelthAppoint = null;
+        ITarget maxPositionAppoint = null;
         foreach (var apponent in apponents)
         {
             var appointPosition = apponent.GetCurrentPosition().x;
             if (appointPosition > maxPostion)
             {
                 maxPostion = appointPosition;
-                minHelthAppoint = apponent;
+                maxPositionAppoint = apponent;
             }
         }
         // Stands 2 units behind the unit furthest along x, on the side opposite its direction.
-        float position = minHelthAppoint.GetCurrentPosition().x - (2 * GetOperationSignByPlayer());
+        float position = maxPositionAppoint.GetCurrentPosition().x - (2 * GetOperationSignByPlayer());
         // A null result means the healer is already in place and should not move.
         return position == _currentPosition.x ? null : new NullableFloat(Math.Max(position, playerRetreatPoint));
     }
