@@ -69,16 +69,16 @@ public class DamageHelper
 		// strength, and above 1.7 times max health at 0.3.
 		if (damage < 0)
 		{
-			var d = 1f;
+			var healKoef = 1f;
 			if (restoredHealth > targetMaxHealth)
 			{
-				d = 0.66f;
+				healKoef = 0.66f;
 			}
 			if (restoredHealth > (targetMaxHealth*1.7))
 			{
-				d = 0.3f;
+				healKoef = 0.3f;
 			}
-			damage *= d;
+			damage *= healKoef;
 
 			// Both values are at most zero when health is at or below max, so the larger, the
 			// smaller heal, wins. This keeps a heal from pushing health past max health.
