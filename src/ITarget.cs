@@ -12,7 +12,7 @@ public interface ITarget
 	/// <summary>
 	/// PowerUpgradeStrategy passes Health plus its level bonus here as the new maximum.
 	/// </summary>
-	void SetMaxHealth(float getCurrentValue);
+	void SetMaxHealth(float maxHealth);
 	float GetRestoredHealth();
 	bool IsOnAfightField();
 	int GetId();
