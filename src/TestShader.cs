@@ -16,8 +16,6 @@ public class TestShader : MonoBehaviour
 
     void Update()
     {
-        float result = Mathf.PingPong(Time.time, 1);
-        // Fill is fixed at 0.5, so the ping-pong value is not used.
         rend.material.SetFloat("_Fill", 0.5f);
     }
 }
