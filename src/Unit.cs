@@ -287,8 +287,6 @@ public class Unit : MonoBehaviour, ITarget
                     _animator = GetComponent<Animator>();
                     _healthBarAnimator = HealthBarBack.GetComponent<Animator>();
 
-                    HealthBarDrawer healthBarDrawer = new HealthBarDrawer();
-
                     this.Direction = IsPlayer ? Direction.Right : Direction.Left;
 
                     InitCurrentPosition(transform.position);
