@@ -829,9 +829,7 @@ public class Unit : MonoBehaviour, ITarget
 
     private void UpdateHealthBar()
     {
-        var rectTransform = HealthBar.transform;
-        var palsKoef = CurrentHealth / Health;
-        rectTransform.localScale = new Vector2(palsKoef, 1);
+        HealthBar.transform.localScale = new Vector2(CurrentHealth / Health, 1);
     }
 
     private void CorrectDecelerationTime()
@@ -1094,8 +1092,7 @@ public class Unit : MonoBehaviour, ITarget
                                    + string.Join(", ",
                                        targets.Select(t =>
                                        {
-                                           var t_p = t.GetCurrentPosition();
-                                           return t_p.x.ToString();
+                                           return t.GetCurrentPosition().x.ToString();
                                        }).ToArray()));
         }
 
@@ -1514,9 +1511,7 @@ public class Unit : MonoBehaviour, ITarget
                     }
                 default:
                     {
-                        float destinationPointX = GetAttackPoint().x;
-
-                        return new NullableFloat(destinationPointX);
+                        return new NullableFloat(GetAttackPoint().x);
                     }
             }
         }
@@ -1565,9 +1560,7 @@ public class Unit : MonoBehaviour, ITarget
         // The offset lies within ±12.5% of Speed; with Speed 4 it falls between -0.5 and 0.5.
         float deviation = Speed * 0.25f / 2;
 
-        float speed = Random.Range(-deviation, deviation);
-
-        return speed;
+        return Random.Range(-deviation, deviation);
     }
 
     public void DecreaseCurrentHealth(float damage)
