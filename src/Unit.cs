@@ -1120,13 +1120,13 @@ public class Unit : MonoBehaviour, ITarget
     {
         float correctAttackDistance = 0;
 
-        Unit u = unit as Unit;
-        if (!GameObjectHelper.IsNull(u))
+        Unit targetUnit = unit as Unit;
+        if (!GameObjectHelper.IsNull(targetUnit))
         {
             // An opponent facing the same way as this unit, while this unit moves or stands, must
             // be one unit nearer to count as in reach. With AttackDistance 3, such a target is
             // reached only within 2.
-            if (Direction == u.Direction
+            if (Direction == targetUnit.Direction
                 && (ActionType == ActionType.Move || ActionType == ActionType.Stay))
             {
                 correctAttackDistance = 1;
@@ -1154,15 +1154,15 @@ public class Unit : MonoBehaviour, ITarget
         // the player's attack point are left out.
         if (_inDiscord)
         {
-            var target = new List<ITarget>();
-            target.AddRange(_friends);
-            target.AddRange(_aponents);
-            target.Remove(this);
-            target.Remove(_gameScope.GetMainApponent());
+            var targets = new List<ITarget>();
+            targets.AddRange(_friends);
+            targets.AddRange(_aponents);
+            targets.Remove(this);
+            targets.Remove(_gameScope.GetMainApponent());
 
-            target.Remove(_gameScope.GetAttackPount(_gameScope.GetPlayerAttackPoint()));
+            targets.Remove(_gameScope.GetAttackPount(_gameScope.GetPlayerAttackPoint()));
 
-            return target;
+            return targets;
         }
 
         return _aponents;
@@ -1203,10 +1203,10 @@ public class Unit : MonoBehaviour, ITarget
                     if (!_isScoreInc)
                     {
                         _isScoreInc = true;
-                        float moneyByKillKoef = ScoreByKilling * _gameScope.GetMoneyByKillKoef();
-                        _gameScope.IncScore(moneyByKillKoef);
+                        float moneyByKill = ScoreByKilling * _gameScope.GetMoneyByKillKoef();
+                        _gameScope.IncScore(moneyByKill);
                         _gameScope.SetNeedUpdateScoreTrue();
-                        _gameScope.IncKillScore(moneyByKillKoef);
+                        _gameScope.IncKillScore(moneyByKill);
                     }
                 }
             }
