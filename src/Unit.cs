@@ -1338,22 +1338,20 @@ public class Unit : MonoBehaviour, ITarget
                     // pruning happen.
                     if (AttackType != AttackType.Shot)
                     {
-                        var unitTarget = target;
-
-                        if (unitTarget != null)
+                        if (target != null)
                         {
-                            if (AdditionalAttackCondition(unitTarget))
+                            if (AdditionalAttackCondition(target))
                             {
                                 AdditionaAttackAction();
 
-                                DamageHelper.MakeDamage(unitTarget, this, _damageWithEffects,
+                                DamageHelper.MakeDamage(target, this, _damageWithEffects,
                                              MeatDamageKoef, ArmorDamageKoef, Deceleration, DecelerationDuration);
                             }
 
                             // The absolute value is used, so a target pushed slightly below zero
                             // but within 0.01 is also dropped. Continue skips i++, because removal
                             // shifts the next target into slot i.
-                            if (Math.Abs(unitTarget.GetCurrentHealth()) < _deadHealth)
+                            if (Math.Abs(target.GetCurrentHealth()) < _deadHealth)
                             {
                                 //убрать дохлого
                                 Targets.RemoveAt(i);
