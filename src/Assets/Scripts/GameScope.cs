@@ -186,9 +186,9 @@ namespace Assets.Scripts
             // The boss spawns at the enemy start x with a fixed y of -1; its first child carries
             // the Boss component and is the one registered as an enemy target.
             GameObject boss = Instantiate(BossPrefab, new Vector2(EnemyStartPoint.transform.position.x, -1), new Quaternion());
-            Transform transform = boss.transform.GetChild(0);
-            _bossInstance = transform.GetComponent<Boss>();
-            EnemyUnits.Add(GetAttackPount(transform.gameObject));
+            Transform bossTransform = boss.transform.GetChild(0);
+            _bossInstance = bossTransform.GetComponent<Boss>();
+            EnemyUnits.Add(GetAttackPount(bossTransform.gameObject));
         }
 
         public void SetBossCallState()
@@ -279,9 +279,9 @@ namespace Assets.Scripts
             // volume.
             for (var i = 0; i < 30; i++)
             {
-                GameObject gameObject = new GameObject();
-                gameObject.AddComponent<AudioSource>();
-                AudioSource audioSource = gameObject.GetComponent<AudioSource>();
+                GameObject audioObject = new GameObject();
+                audioObject.AddComponent<AudioSource>();
+                AudioSource audioSource = audioObject.GetComponent<AudioSource>();
                 audioSource.volume = Repository.Repository.GetFXVolume();
                 _audioSources.Add(audioSource);
             }
