@@ -261,10 +261,10 @@ namespace Assets.Scripts
                         SetScore(0);
                         Level = Repository.Repository.GetLevel(StaticParams.SelectedSide);
                         InitLevelInfo();
-                        var dictionary = new Dictionary<string, object>();
+                        var eventData = new Dictionary<string, object>();
                         // Analytics uses a 1-based level index, while Level is 0-based.
-                        dictionary.Add("level_index", Level + 1);
-                        Analytics.CustomEvent("level_start", dictionary);
+                        eventData.Add("level_index", Level + 1);
+                        Analytics.CustomEvent("level_start", eventData);
                         _enemyStartPoint = EnemyStartPoint.transform.position;
                         _playerStartPoint = PlayerStartPoint.transform.position;
                         _objectPooler = new ObjectPooler(this , _playerStartPoint, _enemyStartPoint);
@@ -550,9 +550,9 @@ namespace Assets.Scripts
                         {
                             Repository.Repository.SetGameFinished();
                         }
-                        var dictionary = new Dictionary<string, object>();
-                        dictionary.Add("level_index", Level + 1);
-                        Analytics.CustomEvent("level_complete", dictionary);
+                        var eventData = new Dictionary<string, object>();
+                        eventData.Add("level_index", Level + 1);
+                        Analytics.CustomEvent("level_complete", eventData);
                     }
                 }
                 else
