@@ -505,17 +505,17 @@ namespace Assets.Scripts
                 }
                 var newDifficult = Difficult.Undefined;
                 var prevDifficult = levelInfo.GetDifficult();
-                int delta = 0;
-                // Replaying the frontier level (maxLevel == Level) passes a delta of 0 to the end
+                int previousStarsCount = 0;
+                // Replaying the frontier level (maxLevel == Level) passes 0 previous stars to the end
                 // panel; replaying an earlier level passes the stars it already had, so the panel
                 // can show only what changed.
                 if (maxLevel == Level)
                 {
-                    delta = 0;
+                    previousStarsCount = 0;
                 }
                 else
                 {
-                    delta = (int)prevDifficult;
+                    previousStarsCount = (int)prevDifficult;
                 }
                 // A win on the frontier level records the chosen difficulty; on an older level it
                 // keeps the higher of the chosen and the stored difficulty, so a replay never
@@ -584,7 +584,7 @@ namespace Assets.Scripts
                 var endPanel = Instantiate(EndGamePanel);
                 endPanel.transform.SetParent(Canvas.transform, false);
                 endPanel.GetComponent<MultiplaerEndGamePanelController>().SetTexts(isVictory, _resultScore.KillScore, _resultScore.PerfectVictoryScore, 
-                        _resultScore.LevelBonusScore, StaticParams.SelectedSide, _resultScore.StarsCount, delta);
+                        _resultScore.LevelBonusScore, StaticParams.SelectedSide, _resultScore.StarsCount, previousStarsCount);
                 Social.ReportScore(_resultScore.KillScore, Leaderboards.GetHighScore(), (bool valueSend) => { });
 
                 PauseGame();
