@@ -271,13 +271,11 @@ namespace Assets.Scripts
             // GetComponent returns null if the object has no such component.
             if (attackPoint.tag == "Village")
             {
-                ITarget playerUnit = attackPoint.GetComponent<Village>();
-                return playerUnit;
+                return attackPoint.GetComponent<Village>();
             }
             else
             {
-                ITarget boss = attackPoint.GetComponent<Boss>();
-                return boss;
+                return attackPoint.GetComponent<Boss>();
             }
         }
 
