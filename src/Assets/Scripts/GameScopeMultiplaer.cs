@@ -138,8 +138,8 @@ namespace Assets.Scripts
 
             _cameraMain = Camera.main;
 
-            Animator _anim = _cameraMain.GetComponent<Animator>();
-            _anim.enabled = false;
+            Animator cameraAnimator = _cameraMain.GetComponent<Animator>();
+            cameraAnimator.enabled = false;
         }
 
         public void GameCanPlay()
