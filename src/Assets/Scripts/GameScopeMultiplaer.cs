@@ -229,7 +229,7 @@ namespace Assets.Scripts
 
         private void InitFlag()
         {
-            Flag = (GameObject)
+            Flag =
                 Instantiate(FlagPrefab, new Vector3(0, 0, 0), new Quaternion());
             Flag.SetActive(false);
         }
