@@ -309,16 +309,16 @@ namespace Assets.Scripts
                 // The index advances only when nothing is removed, because RemoveAt shifts the
                 // next entry into slot i.
                 for (int i = 0; i < _enemyCeateQueue.Count;) {
-                    var player = _enemyCeateQueue[i];
+                    var createParams = _enemyCeateQueue[i];
                     // CreateTime is relative to the start time, so it is added to _startTime
                     // before being compared with the running clock.
-                    if (player.CreateTime + _startTime <= _timeSinceLevelLoad) {
+                    if (createParams.CreateTime + _startTime <= _timeSinceLevelLoad) {
                         _enemyCeateQueue.RemoveAt(i);
                         // The Id is read with .Value. Enemy entries always carry an id from the
                         // message, and a null id would throw here.
-                        CreateEnemyUnitNow(player.UnitIndex, player.Z, player.Speed, player.Randomizer, player.Id.Value);
+                        CreateEnemyUnitNow(createParams.UnitIndex, createParams.Z, createParams.Speed, createParams.Randomizer, createParams.Id.Value);
 
-                        printCreateEn += player.UnitIndex + ", ";
+                        printCreateEn += createParams.UnitIndex + ", ";
 
                         printCreate = true;
                     } else {
@@ -328,18 +328,18 @@ namespace Assets.Scripts
 
                 printCreateEn += "\nPl: ";
                 for (int i = 0; i < _playerCreateQueue.Count;) {
-                    var player = _playerCreateQueue[i];
-                    if (player.CreateTime + _startTime <= _timeSinceLevelLoad) {
+                    var createParams = _playerCreateQueue[i];
+                    if (createParams.CreateTime + _startTime <= _timeSinceLevelLoad) {
                         _playerCreateQueue.RemoveAt(i);
                         // Player units are created through the static instance. It must already be
                         // set, for example by GetInstance, or this line throws.
-                        var unit = _gameScope.ObjectPooler.DequeuePlayerUnit(player.UnitIndex, player.Unit, player.Z, player.Speed, player.Randomizer, player.Id.Value);
+                        var unit = _gameScope.ObjectPooler.DequeuePlayerUnit(createParams.UnitIndex, createParams.Unit, createParams.Z, createParams.Speed, createParams.Randomizer, createParams.Id.Value);
                         Debug.Log("CreateUnitNow IsPlayer = true; Time = " + (_timeSinceLevelLoad - _startTime) + "; id = " + unit.Id + "; speed = " + unit.Speed);
 
-                        printCreateEn += player.UnitIndex + ", ";
+                        printCreateEn += createParams.UnitIndex + ", ";
 
                         _gameScope.GetPlayerUnits().Add(unit);
-                        _gameScope.IncCreatedCount(player.UnitIndex);
+                        _gameScope.IncCreatedCount(createParams.UnitIndex);
                         printCreate = true;
                     } else {
                         i++;
