@@ -516,22 +516,18 @@ namespace Assets.Scripts
 
         private ScoreModel GetLoseScore()
         {
-            var toReturn = new ScoreModel()
+            return new ScoreModel()
             {
                 KillScore = (int)KillScore
             };
-
-            return toReturn;
         }
 
         private ScoreModel GetWinScore(bool isPreviousTurnPerfect)
         {
-            var toReturn = new ScoreModel()
+            return new ScoreModel()
             {
                 KillScore = (int)(KillScore)
             };
-
-            return toReturn;
         }
 
         private bool IsPerfectVictory()
