@@ -194,8 +194,8 @@ namespace Assets.Scripts
                     }
                     // Pre-increment moves past the last consumed level to the three area effect
                     // levels that follow.
-                    int ropeDecelerationLevel = Int32.Parse(messageArray[++limit]);
-                    int ropeToxicAreaEffect = Int32.Parse(messageArray[++limit]);
+                    int decelerationAreaEffectLevel = Int32.Parse(messageArray[++limit]);
+                    int playerRageAreaEffectLevel = Int32.Parse(messageArray[++limit]);
                     int discordAreaEffectLevel = Int32.Parse(messageArray[++limit]);
 
                     // Remaining fields are read as id/index pairs; an odd leftover count would
@@ -205,7 +205,7 @@ namespace Assets.Scripts
                         unitIdByIndex.Add(new Pair<int, int>(Int32.Parse(messageArray[++limit]), Int32.Parse(messageArray[++limit])));
                     }
 
-                    startGameAction(unlockedDictionary, unitIdByIndex, ropeDecelerationLevel, ropeToxicAreaEffect, discordAreaEffectLevel);
+                    startGameAction(unlockedDictionary, unitIdByIndex, decelerationAreaEffectLevel, playerRageAreaEffectLevel, discordAreaEffectLevel);
                     break;
                 default:
                     break;
