@@ -41,7 +41,7 @@ public class MultiplaerEndGamePanelController : MonoBehaviour
         }
         else
         {
-            Text.text = LocalizationProvider.GetLocalization(LocalizationConstants.Defeat); ;
+            Text.text = LocalizationProvider.GetLocalization(LocalizationConstants.Defeat);
         }
 
         KillBonusText.text = killScore.ToString();
