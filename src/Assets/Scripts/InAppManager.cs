@@ -207,9 +207,9 @@ namespace Assets.Scripts
 			m_StoreExtensionProvider = extensions;
 			// Replaced on each successful initialise so prices stay current.
 			StaticParams.MomeyTexts = new Dictionary<string, string>();
-			foreach (var storeController in controller.products.all)
+			foreach (var product in controller.products.all)
 			{
-				StaticParams.MomeyTexts.Add(storeController.definition.storeSpecificId, storeController.metadata.localizedPriceString);
+				StaticParams.MomeyTexts.Add(product.definition.storeSpecificId, product.metadata.localizedPriceString);
 			}
 			FillMoneyTexts();
 			// Set after the texts are filled so later panels read a full dictionary.
