@@ -257,14 +257,14 @@ namespace Assets.Scripts.Repository
             SetInt(moneyBadPrefName, money);
         }
 
-        private static void SaveStarsGood(int money)
+        private static void SaveStarsGood(int stars)
         {
-            SetInt(starsGoodPrefName, money);
+            SetInt(starsGoodPrefName, stars);
         }
 
-        private static void SaveStarsBad(int money)
+        private static void SaveStarsBad(int stars)
         {
-            SetInt(starsBadPrefName, money);
+            SetInt(starsBadPrefName, stars);
         }
 
         /// <summary>
