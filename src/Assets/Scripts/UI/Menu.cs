@@ -203,8 +203,8 @@ namespace Assets.Scripts.UI
             {
                 UpgradePanelOpened = true;
                 _menuSwithcer.OpenSettings();
-                var upgradeSettingsPanelObject = Instantiate(SettingsPanel);
-                upgradeSettingsPanelObject.transform.SetParent(Canvas.transform, false);
+                var settingsPanelObject = Instantiate(SettingsPanel);
+                settingsPanelObject.transform.SetParent(Canvas.transform, false);
             }
         }
 
@@ -214,8 +214,8 @@ namespace Assets.Scripts.UI
             {
                 UpgradePanelOpened = true;
                 _menuSwithcer.OpenHistory();
-                var getUpgradesPanelObject = Instantiate(HistoryPanel);
-                getUpgradesPanelObject.transform.SetParent(Canvas.transform, false);
+                var historyPanelObject = Instantiate(HistoryPanel);
+                historyPanelObject.transform.SetParent(Canvas.transform, false);
             }
         }
 
