@@ -125,8 +125,7 @@ namespace Assets.Scripts.UI
             _previosVisitDate = Repository.Repository.GetPreviosVisitDate();
             // The check runs off the main thread. Its result is acted on only in Update, because
             // Unity objects must be created on the main thread.
-            var t = new Thread(CheckDailyReward);
-            t.Start();
+            new Thread(CheckDailyReward).Start();
         }
 
         /// <summary>
@@ -318,8 +317,7 @@ namespace Assets.Scripts.UI
                 try
                 {
                     MenuHelper.AllowSceneActivation();
-                    Scene scene = SceneManager.GetSceneByName("GameGood");
-                    SceneManager.SetActiveScene(scene);
+                    SceneManager.SetActiveScene(SceneManager.GetSceneByName("GameGood"));
                 }
                 catch (Exception ex)
                 {
