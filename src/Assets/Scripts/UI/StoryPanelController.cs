@@ -21,8 +21,8 @@ namespace Assets.Scripts.UI
         {
             _gameScope = (GameScope) GameScope.GetInstance();
             _animator = GetComponent<Animator>();
-            var gm = GameObjectHelper.GetChildByName(transform, "Text").GetComponent<Text>();
-            gm.text = _gameScope.GetStoryText();
+            var storyText = GameObjectHelper.GetChildByName(transform, "Text").GetComponent<Text>();
+            storyText.text = _gameScope.GetStoryText();
             _screenFader = _gameScope.GetComponent<ScreenFader>();
         }
 
