@@ -55,14 +55,14 @@ public class GameInitializer : MonoBehaviour
 	/// Subtracts the star cost of each upgrade level already bought for strategy T, using
 	/// starPrice[0] up to the saved level. A level above starPrice.Length throws.
 	/// </summary>
-	private static int DecreaseStarsByStrategy<T>(Unit gameObject, KeyValuePair<string, UnitModel> unit, int stars,
+	private static int DecreaseStarsByStrategy<T>(Unit unit, KeyValuePair<string, UnitModel> savedUnit, int stars,
 		int[] starPrice) where T : UnitUpgradeStrategyBase
 	{
 		// When every price is zero or less, the unit is skipped and stars come back unchanged.
 		if (starPrice.Any(p => p > 0))
 		{
-			var weaponStrategy = gameObject.UpgradeStrategies.First(s => s.GetComponent<T>()).GetComponent<T>();
-			for (var i = 0; i < unit.Value.UpdateStrategies.First(s => s.Name == weaponStrategy.Name).Level; i++)
+			var strategy = unit.UpgradeStrategies.First(s => s.GetComponent<T>()).GetComponent<T>();
+			for (var i = 0; i < savedUnit.Value.UpdateStrategies.First(s => s.Name == strategy.Name).Level; i++)
 			{
 				stars = stars - starPrice[i];
 			}
