@@ -31,9 +31,9 @@ public class GameInitializer : MonoBehaviour
 		// next start.
 		if (!Repository.IsGameInitialized())
 		{
-			foreach (var u in UnitsToUnlock)
+			foreach (var unitObject in UnitsToUnlock)
 			{
-				Repository.SaveUpgrade(u.GetComponent<Unit>());
+				Repository.SaveUpgrade(unitObject.GetComponent<Unit>());
 			}
 			Repository.InitGame();
 
