@@ -37,8 +37,7 @@ namespace Assets.Scripts.UI.Upgrade
         private IMenu _menu;
 
         /// <summary>
-        /// Cap on bags that can be bought; the level check in ExecuteUpgradeIfCan uses a literal 2
-        /// that has to match it.
+        /// Cap on bags that can be bought.
         /// </summary>
         private const int  _maxCount = 2;
 
@@ -145,7 +144,7 @@ namespace Assets.Scripts.UI.Upgrade
                 _upgradeSceneController.UpdateMoney();
             }
 
-            if (level >= 2)
+            if (level >= _maxCount)
             {
                 _button.GetComponent<Button>().interactable = false;
             }
