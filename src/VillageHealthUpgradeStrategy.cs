@@ -1,4 +1,5 @@
 using System;
+using Assets.Scripts;
 using Assets.Scripts.Repository;
 using Assets.Scripts.UI;
 
@@ -18,7 +19,7 @@ public class VillageHealthUpgradeStrategy : CommonUpgradeStrategyBase
     public override float GetCurrentValue()
     {
         int currentLevel = GetCurrentLevel();
-        return GetVillageHealth(300f, currentLevel);
+        return GetVillageHealth(StaticParams.VillageStartHealth, currentLevel);
     }
 
     /// <summary>
@@ -37,7 +38,7 @@ public class VillageHealthUpgradeStrategy : CommonUpgradeStrategyBase
     public override float GetNextValue()
     {
         int nextLevel = GetCurrentLevel() + 1;
-        return GetVillageHealth(300f, nextLevel);
+        return GetVillageHealth(StaticParams.VillageStartHealth, nextLevel);
     }
 
     /// <summary>
@@ -81,7 +82,7 @@ public class VillageHealthUpgradeStrategy : CommonUpgradeStrategyBase
     public override string GetDescription()
     {
         int currentLevel = GetCurrentLevel();
-        float durabilityIncrease = GetVillageHealth(300f, currentLevel);
+        float durabilityIncrease = GetVillageHealth(StaticParams.VillageStartHealth, currentLevel);
 
         if (GetCurrentLevel() == MaxLevel)
         {
@@ -91,7 +92,7 @@ public class VillageHealthUpgradeStrategy : CommonUpgradeStrategyBase
         }
 
         int nextLevel = GetCurrentLevel() + 1;
-        float durabilityIncreaseNextLevel = GetVillageHealth(300f, nextLevel);
+        float durabilityIncreaseNextLevel = GetVillageHealth(StaticParams.VillageStartHealth, nextLevel);
 
         return string.Format(
                 LocalizationProvider.GetLocalization(Description),
