@@ -34,7 +34,7 @@ namespace Assets.Scripts.UnitUpgradeStrategies.CommonUpgradeStrategies
             int currentLevel = this.GetCurrentLevel();
             // Time per score step, falling 9.5% of the base per level: level 2 gives 0.66 - 0.66 *
             // 0.19 = 0.5346. It reaches zero or below from level 11.
-            return GetScoreIncreaseTime(0.66f, currentLevel);
+            return GetScoreIncreaseTime(StaticParams.ScoreIncreaseTime, currentLevel);
         }
 
         public int GetScoreByAds()
@@ -51,7 +51,7 @@ namespace Assets.Scripts.UnitUpgradeStrategies.CommonUpgradeStrategies
         public override float GetNextValue()
         {
             int nextLevel = this.GetCurrentLevel() + 1;
-            return GetScoreIncreaseTime(0.66f, nextLevel);
+            return GetScoreIncreaseTime(StaticParams.ScoreIncreaseTime, nextLevel);
         }
 
         /// <summary>
