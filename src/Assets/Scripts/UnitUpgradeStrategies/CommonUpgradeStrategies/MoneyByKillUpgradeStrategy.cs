@@ -23,21 +23,21 @@ namespace Assets.Scripts.UnitUpgradeStrategies.CommonUpgradeStrategies
         public override float GetCurrentValue()
         {
             int currentLevel = this.GetCurrentLevel();
-            return CalcValue(1, currentLevel);
+            return CalcValue(StaticParams.MoneyByKillKoef, currentLevel);
         }
 
         /// <summary>
         /// Linear growth of 0.11 per level: level 3 gives 1 + 0.33 = 1.33.
         /// </summary>
-        private static float CalcValue(float moneyByKillLevel, int level)
+        private static float CalcValue(float moneyByKillKoef, int level)
         {
-            return moneyByKillLevel + level * 0.11f;
+            return moneyByKillKoef + level * 0.11f;
         }
 
         public override float GetNextValue()
         {
             int nextLevel = this.GetCurrentLevel() + 1;
-            return CalcValue(1, nextLevel);
+            return CalcValue(StaticParams.MoneyByKillKoef, nextLevel);
         }
 
         /// <summary>
