@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using Assets.Scripts;
 using Assets.Scripts.UI;
 using Assets.Scripts.UnitUpgradeStrategies.UnitUpgradeStrategies;
 
@@ -33,7 +34,7 @@ public class CooldownUpgradeStrategy : UnitUpgradeStrategyBase
         }
 
         return string.Format(LocalizationProvider.GetLocalization(LocalizationConstants.LevelOf), Level, unit.CooldownMaxLevel) +
-                string.Format("\nCooldown: <color=green>-{0}</color>.", System.Math.Round(((unit.CooldownIncStep * unit.CooldownMaxTime)/1.8f), 2));
+                string.Format("\nCooldown: <color=green>-{0}</color>.", System.Math.Round(((unit.CooldownIncStep * unit.CooldownMaxTime)/StaticParams.FightTimeScale), 2));
     }
 
     protected override void IncreasePrice(Unit unit)

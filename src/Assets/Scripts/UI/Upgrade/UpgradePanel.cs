@@ -225,7 +225,7 @@ namespace Assets.Scripts.UI.Upgrade
                     : LocalizationProvider.GetLocalization(LocalizationConstants.DamageMeat) + ": <color=green>" + HideParamsIfNeed(Math.Round(Unit.GetDamageInfo() * Unit.MeatDamageKoef / Unit.GetKickRealTime(), 2).ToString()) + "</color>\n" +
                                   LocalizationProvider.GetLocalization(LocalizationConstants.DamageArmor) + ": <color=green>" + HideParamsIfNeed(Math.Round(Unit.GetDamageInfo() * Unit.ArmorDamageKoef / Unit.GetKickRealTime(), 2).ToString()) + "</color>\n") +
                 (Unit.Regeneration == default(float) ? string.Empty : LocalizationProvider.GetLocalization(LocalizationConstants.Regeneration) + ": <color=green>" +  HideParamsIfNeed(Math.Round(Unit.Regeneration, 2).ToString()) + "</color>\n") +
-                    string.Format("\nCooldown: <color=teal>" + HideParamsIfNeed(Math.Round((Unit.CooldownTime / 1.8f), 2).ToString()) + "</color>\n") + string.Format("{0}: <color=teal>" + HideParamsIfNeed(Unit.Price.ToString()) + "</color>\n", LocalizationProvider.GetLocalization(LocalizationConstants.Price));
+                    string.Format("\nCooldown: <color=teal>" + HideParamsIfNeed(Math.Round((Unit.CooldownTime / StaticParams.FightTimeScale), 2).ToString()) + "</color>\n") + string.Format("{0}: <color=teal>" + HideParamsIfNeed(Unit.Price.ToString()) + "</color>\n", LocalizationProvider.GetLocalization(LocalizationConstants.Price));
 
             return result;
         }

@@ -103,7 +103,7 @@ namespace Assets.Scripts.UnitUpgradeStrategies.CommonUpgradeStrategies
             float currentFieldSize = currentLevel < 0 ? 0 : StaticParams.DeacelerationAreaEffectParams.FieldSizes[currentLevel];
             // Effect times are shown divided by 1.8, the same divisor used for the other shown
             // times in these rules.
-            float currentEffectTime = currentLevel < 0 ? 0 : StaticParams.DeacelerationAreaEffectParams.EffectTime[currentLevel] / 1.8f;
+            float currentEffectTime = currentLevel < 0 ? 0 : StaticParams.DeacelerationAreaEffectParams.EffectTime[currentLevel] / StaticParams.FightTimeScale;
             // Level 0 shows zero uses even though GetAttackCount(0) would give 2.
             var attackCount = currentLevel == 0 ? 0 : this.GetAttackCount(currentLevel);
 
@@ -128,7 +128,7 @@ namespace Assets.Scripts.UnitUpgradeStrategies.CommonUpgradeStrategies
             currentFieldSize = currentLevel < 0 ? 0 : currentFieldSize;
             currentEffectTime = currentLevel < 0 ? 0 : currentEffectTime;
 
-            float nextEffectTime = StaticParams.DeacelerationAreaEffectParams.EffectTime[nextLevel] / 1.8f;
+            float nextEffectTime = StaticParams.DeacelerationAreaEffectParams.EffectTime[nextLevel] / StaticParams.FightTimeScale;
 
             return string.Format(
                     LocalizationProvider.GetLocalization(this.Description),

@@ -97,7 +97,7 @@ namespace Assets.Scripts.UnitUpgradeStrategies.CommonUpgradeStrategies
                 return string.Format(
                     LocalizationProvider.GetLocalization(this.MaxLevelDescription),
                     StaticParams.DiscordAreaEffectParams.FieldSizes[currentLevel].GetColorText(),
-                    (StaticParams.DiscordAreaEffectParams.EffectTime[currentLevel] / 1.8f).GetColorText(),
+                    (StaticParams.DiscordAreaEffectParams.EffectTime[currentLevel] / StaticParams.FightTimeScale).GetColorText(),
                     attackCount.GetColorText());
             }
 
@@ -108,10 +108,10 @@ namespace Assets.Scripts.UnitUpgradeStrategies.CommonUpgradeStrategies
 
             float currentFieldSize = currentLevel < 0 ? 0 : StaticParams.DiscordAreaEffectParams.FieldSizes[currentLevel];
             // Effect times are shown divided by 1.8, like the other area rules.
-            float currentEffectTime = currentLevel < 0 ? 0 : StaticParams.DiscordAreaEffectParams.EffectTime[currentLevel] / 1.8f;
+            float currentEffectTime = currentLevel < 0 ? 0 : StaticParams.DiscordAreaEffectParams.EffectTime[currentLevel] / StaticParams.FightTimeScale;
 
             float nextFieldSize = StaticParams.DiscordAreaEffectParams.FieldSizes[nextLevel];
-            float nextEffectTime = StaticParams.DiscordAreaEffectParams.EffectTime[nextLevel] / 1.8f;
+            float nextEffectTime = StaticParams.DiscordAreaEffectParams.EffectTime[nextLevel] / StaticParams.FightTimeScale;
 
             return string.Format(
                     LocalizationProvider.GetLocalization(this.Description),

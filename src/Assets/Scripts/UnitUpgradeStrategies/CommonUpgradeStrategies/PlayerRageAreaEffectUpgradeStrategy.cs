@@ -89,7 +89,7 @@ namespace Assets.Scripts.UnitUpgradeStrategies.CommonUpgradeStrategies
             // as a negative percentage.
             float durabilityIncrease = currentLevel < 0 ? 0 : (1 - StaticParams.PlayerRageAreaEffectParams.Values[currentLevel]) * -100;
             float currentFieldSize = currentLevel < 0 ? 0 : StaticParams.PlayerRageAreaEffectParams.FieldSizes[currentLevel];
-            float currentEffectTime = currentLevel < 0 ? 0 : StaticParams.PlayerRageAreaEffectParams.EffectTime[currentLevel] / 1.8f;
+            float currentEffectTime = currentLevel < 0 ? 0 : StaticParams.PlayerRageAreaEffectParams.EffectTime[currentLevel] / StaticParams.FightTimeScale;
             // Level 0 shows zero uses although GetAttackCount(0) would give 1.
             var attackCount = currentLevel == 0 ? 0 : this.GetAttackCount(currentLevel);
 
@@ -118,7 +118,7 @@ namespace Assets.Scripts.UnitUpgradeStrategies.CommonUpgradeStrategies
             currentFieldSize = currentLevel < 0 ? 0 : currentFieldSize;
             currentEffectTime = currentLevel < 0 ? 0 : currentEffectTime;
 
-            float nextEffectTime = StaticParams.PlayerRageAreaEffectParams.EffectTime[nextLevel] / 1.8f;
+            float nextEffectTime = StaticParams.PlayerRageAreaEffectParams.EffectTime[nextLevel] / StaticParams.FightTimeScale;
 
             // Arguments come in current/delta pairs, in the order the localized Description
             // expects.

@@ -116,7 +116,7 @@ namespace Assets.Scripts.UnitUpgradeStrategies.CommonUpgradeStrategies
             int currentMaxMoneyValue = this.GetMaxMoneyValue(this.MaxMoneyByLevel, currentLevel);
             float currentScoreDecrement = this.GetCurrentValue();
             // Converts the time per step into score per minute: 1.8 / 0.66 * 60 is about 163.6.
-            float currentScoreByMinute = 1.8f / currentScoreDecrement * 60;
+            float currentScoreByMinute = StaticParams.FightTimeScale / currentScoreDecrement * 60;
 
             if (this.GetCurrentLevel() == this.MaxLevel)
             {
@@ -128,7 +128,7 @@ namespace Assets.Scripts.UnitUpgradeStrategies.CommonUpgradeStrategies
 
             int nextMaxMoneyValue = this.GetMaxMoneyValue(this.MaxMoneyByLevel, currentLevel + 1);
             float nextScoreDecrement = this.GetNextValue();
-            float nextScoreByMinute = 1.8f / nextScoreDecrement * 60;
+            float nextScoreByMinute = StaticParams.FightTimeScale / nextScoreDecrement * 60;
 
             return string.Format(
                     LocalizationProvider.GetLocalization(this.Description),
