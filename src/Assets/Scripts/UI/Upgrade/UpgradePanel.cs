@@ -218,7 +218,7 @@ namespace Assets.Scripts.UI.Upgrade
         /// </summary>
         private string GetUnitParamsDescription()
         {
-            var result = string.Format("{0}: <color=green>" + HideParamsIfNeed(Math.Round(Unit.Health, 2).ToString()) + "</color>\n", LocalizationProvider.GetLocalization(LocalizationConstants.Health)) +
+            return string.Format("{0}: <color=green>" + HideParamsIfNeed(Math.Round(Unit.Health, 2).ToString()) + "</color>\n", LocalizationProvider.GetLocalization(LocalizationConstants.Health)) +
                 string.Format("{0}: <color=green>" + HideParamsIfNeed(Unit.Armor == 0 ? "0" : Math.Round(Unit.Armor, 2).ToString()) + "</color>\n", LocalizationProvider.GetLocalization(LocalizationConstants.Armor)) +
                 ((Unit is Healer)
                     ? LocalizationProvider.GetLocalization(LocalizationConstants.Healing) + ": <color=green>" + HideParamsIfNeed(Math.Round(Unit.GetDamageInfo() / Unit.GetKickRealTime(), 2).ToString()) + "</color>\n"
@@ -226,8 +226,6 @@ namespace Assets.Scripts.UI.Upgrade
                                   LocalizationProvider.GetLocalization(LocalizationConstants.DamageArmor) + ": <color=green>" + HideParamsIfNeed(Math.Round(Unit.GetDamageInfo() * Unit.ArmorDamageKoef / Unit.GetKickRealTime(), 2).ToString()) + "</color>\n") +
                 (Unit.Regeneration == default(float) ? string.Empty : LocalizationProvider.GetLocalization(LocalizationConstants.Regeneration) + ": <color=green>" +  HideParamsIfNeed(Math.Round(Unit.Regeneration, 2).ToString()) + "</color>\n") +
                     string.Format("\nCooldown: <color=teal>" + HideParamsIfNeed(Math.Round((Unit.CooldownTime / StaticParams.FightTimeScale), 2).ToString()) + "</color>\n") + string.Format("{0}: <color=teal>" + HideParamsIfNeed(Unit.Price.ToString()) + "</color>\n", LocalizationProvider.GetLocalization(LocalizationConstants.Price));
-
-            return result;
         }
 
         private string HideParamsIfNeed(string str)
