@@ -68,18 +68,18 @@ public class UpgradeUnitButton : MonoBehaviour
         var upgradePanel = Instantiate(UpgradePanel);
         // worldPositionStays is false so the panel takes its layout from the canvas.
         upgradePanel.transform.SetParent(_upgradeSceneController.Canvas.transform, false);
-        var up = upgradePanel.GetComponent<global::Assets.Scripts.UI.Upgrade.UpgradePanel>();
+        var panel = upgradePanel.GetComponent<global::Assets.Scripts.UI.Upgrade.UpgradePanel>();
 
         var unit = UnitCreator.CreateUnitForUpgradePanel(Unit);
 
         unit.InitFightParams();
-        up.SetUnit(unit);
-        up.UnitPrefab = Unit;
+        panel.SetUnit(unit);
+        panel.UnitPrefab = Unit;
         // The scene controller and the panel share this unit instance, so the upgrades bought
         // apply to the one shown.
         _upgradeSceneController.SelectedUnit = unit;
-        up.OpenPanelAction = ShowUpgradePanel;
+        panel.OpenPanelAction = ShowUpgradePanel;
         // Called last, because it reads Unit and UnitPrefab set just above.
-        up.InitPannels();
+        panel.InitPannels();
     }
 }
