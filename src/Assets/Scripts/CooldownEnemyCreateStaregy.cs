@@ -220,13 +220,12 @@ namespace Assets.Scripts
             }
             for (int i = 0; i < _unitCountInLevel; i++)
             {
-                Unit nullUnit = _gameScope.ObjectPooler.PeekEnemy(i);
-                UnitLevel unitLevel = nullUnit.transform.GetComponent<UnitLevel>();
+                Unit unit = _gameScope.ObjectPooler.PeekEnemy(i);
+                UnitLevel unitLevel = unit.transform.GetComponent<UnitLevel>();
                 if (unitLevel != null && unitLevel.NotInFirstWave)
                 {
                     _unitsNotInFirstWave.Add(i);
                 }
-                Unit unit = nullUnit;
                 float time = unit.GetUnitEfficiency();
                 // Caps the start price at 65 seconds of income. For example, at 2 points per
                 // second any price above 130 becomes 130.
@@ -256,8 +255,7 @@ namespace Assets.Scripts
 
             // The previous coefficient must be stored after IncPonts runs, because IncPonts
             // compares the new value with it to detect a new wave.
-            double pointKoef = IncPonts(deltaTime);
-            _previousPointKoef = pointKoef;
+            _previousPointKoef = IncPonts(deltaTime);
 
             if (SetUnitIdForCreation())
             {
@@ -293,8 +291,7 @@ namespace Assets.Scripts
             float min = enemyForCreation.Min(c => c.Value);
             // If several types share the same minimum cooldown, the first one in dictionary order
             // wins.
-            int unitId = enemyForCreation.First(c => c.Value == min).Key;
-            _unitIdForCreation = unitId;
+            _unitIdForCreation = enemyForCreation.First(c => c.Value == min).Key;
             return true;
         }
 
