@@ -20,14 +20,14 @@ namespace Assets.Scripts.GameObjects
             // The unit waits 10 units behind its start line. That is further left for the player
             // and further right for the opponent.
             Vector2 startPosition = GetUnitWaitePosition(isPlayer, unitStartPoint, z);
-            var newPlayer = UnityEngine.Object.Instantiate(unit,
+            var newUnit = UnityEngine.Object.Instantiate(unit,
                 startPosition,
                 new Quaternion());
-            var group = newPlayer.GetComponent<UnityEngine.Rendering.SortingGroup>();
+            var group = newUnit.GetComponent<UnityEngine.Rendering.SortingGroup>();
             // Adds to the prefab's own sorting order instead of replacing it, while ReInit later
             // sets an absolute value.
             group.sortingOrder += sortingOrder;
-            Unit unitComp = newPlayer.GetComponent<Unit>();
+            Unit unitComp = newUnit.GetComponent<Unit>();
             unitComp.Id = id;
             // When the prefab was built for the other side, it is flipped so it faces the enemy.
             if (unitComp.IsPlayer != isPlayer)
