@@ -103,10 +103,9 @@ namespace Assets.Scripts.GameObjects
             var calcZ = z / 3;
             unitStartPoint.z = 0;
             calcZ += unitStartPoint.y;
-            var startPosition = new Vector2(
+            return new Vector2(
                 isPlayer ? unitStartPoint.x - startDelta : unitStartPoint.x + startDelta,
                 calcZ);
-            return startPosition;
         }
 
         private static int GetSortingOrder(float z)
