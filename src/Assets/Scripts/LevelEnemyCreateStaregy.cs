@@ -149,8 +149,8 @@ namespace Assets.Scripts
 
 		private void CreateEnemy()
 		{
-			var randomEnemy = this.GetUnitForCreating();
-			Unit enemyUnit = _unitCreator.Create(false, randomEnemy, _enemyStartPoint, 0, 0);
+			var enemy = this.GetUnitForCreating();
+			Unit enemyUnit = _unitCreator.Create(false, enemy, _enemyStartPoint, 0, 0);
 			_enemyUnits.Add(enemyUnit.GetComponent<ITarget>());
 		}
 
