@@ -198,7 +198,6 @@ namespace Assets.Scripts
         /// </summary>
         public float GetEnemySumEfficiencies()
         {
-            float sum = 0;
             float sumDamage = 0;
             var units = _enemyObjectInUse.SelectMany(e => e.Value);
 
