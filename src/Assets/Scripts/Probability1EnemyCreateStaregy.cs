@@ -136,9 +136,7 @@ namespace Assets.Scripts
 
         private float GetDevisionFoef(int unitIndex)
         {
-            float devisionFoef = 1;
-
-            return devisionFoef;
+            return 1;
         }
 
         public void CreateIfNeed(float deltaTime)
