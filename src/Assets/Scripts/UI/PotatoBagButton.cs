@@ -57,8 +57,8 @@ namespace Assets.Scripts.UI
             }
             // Fill drops by deltaTime / cooldownTime per step. For example, a 10 s cooldown with
             // 0.02 s steps drops 0.002.
-            var m = _image.fillAmount - 1f / _cooldownTime * _deltaTime;
-            if (m <= 0)
+            var value = _image.fillAmount - 1f / _cooldownTime * _deltaTime;
+            if (value <= 0)
             {
                 Clip++;
                 if (Clip == _clipSize)
@@ -72,7 +72,7 @@ namespace Assets.Scripts.UI
             }
             else
             {
-                _image.fillAmount = Clip == _clipSize || m < 0 ? StartCooldownValue : m;
+                _image.fillAmount = Clip == _clipSize || value < 0 ? StartCooldownValue : value;
             }
         }
 
