@@ -52,8 +52,8 @@ public class ScoreIncTextEffectController : MonoBehaviour
     /// </summary>
     public static int GetScoreByAds()
     {
-        var isFinalLevel = Repository.GetMaxLevel(Assets.Scripts.StaticParams.SelectedSide);
-        return (int)(Assets.Scripts.GameScope.GetLevelBonusWithoutKoef(isFinalLevel) / 5 * (2.7f / (Assets.Scripts.StaticParams.MaxLevel + 1f) * (isFinalLevel + 1) + 1.3f));
+        var maxLevel = Repository.GetMaxLevel(Assets.Scripts.StaticParams.SelectedSide);
+        return (int)(Assets.Scripts.GameScope.GetLevelBonusWithoutKoef(maxLevel) / 5 * (2.7f / (Assets.Scripts.StaticParams.MaxLevel + 1f) * (maxLevel + 1) + 1.3f));
     }
 
     public void DestroyThis()
