@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Rules that the jobs rest on, through the game's own code in this process.</summary>
+    /// <summary>Rules of the game, checked through its own code in this process.</summary>
     [Collection("In this process")]
     public class RuleTests
     {
