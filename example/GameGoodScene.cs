@@ -37,7 +37,7 @@ namespace Example
         public static void Build()
         {
             var canvas = Kit.Canvas();
-            var scoreText = Kit.Label("ScoreText", canvas.transform).gameObject.Tagged("ScoreText");
+            Kit.Label("ScoreText", canvas.transform).gameObject.Tagged("ScoreText");
             var waveNum = Kit.Label("WaveNum", canvas.transform);
             Kit.Picture("BossHealthBar", canvas.transform).gameObject.Tagged("BossHealthBar");
             var perfectStar = Kit.Ui("PerfectStar", canvas.transform);
