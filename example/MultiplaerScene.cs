@@ -85,7 +85,7 @@ namespace Example
         /// <summary>A village (tag Village) with its health bar on the canvas.</summary>
         public static GameObject Village(string name, float x, bool isPlayer, Canvas canvas)
         {
-            var go = Kit.Obj(name, null, x, -1).Tagged("Village");
+            var go = Kit.Obj(name, null, x, -1).Tagged(StaticParams.Tags.Village);
             var village = go.Add<Village>();
             village.Health = StaticParams.VillageStartHealth;
             village.IsPlayer = isPlayer;

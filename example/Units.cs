@@ -126,7 +126,7 @@ namespace Example
         private static void BuildBoss()
         {
             Boss = Kit.Obj("BossRoot");
-            var go = Kit.Obj("Boss", Boss.transform).Tagged("Boss");
+            var go = Kit.Obj("Boss", Boss.transform).Tagged(StaticParams.Tags.Boss);
             var boss = go.Add<Boss>();
             boss.Health = 600;
             boss.CurrentHealth = 600;
