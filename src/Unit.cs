@@ -387,7 +387,7 @@ public class Unit : MonoBehaviour, ITarget
     {
         // Real time is game-time animation length divided by fight speed and by 1.8. A clip of 0.9
         // s at speed 1 takes 0.5 s, which gives 120 strikes per minute in GetAttackSpeed.
-        return _fightAnimationLength / (_fightSpeed) / 1.8f;
+        return _fightAnimationLength / (_fightSpeed) / StaticParams.FightTimeScale;
     }
 
     public float GetDamagePerRealSecond(float fightSpeed)
@@ -397,7 +397,7 @@ public class Unit : MonoBehaviour, ITarget
 
     public float GetKickRealTime(float fightSpeed)
     {
-        return _fightAnimationLength / (fightSpeed) / 1.8f;
+        return _fightAnimationLength / (fightSpeed) / StaticParams.FightTimeScale;
     }
 
     public float GetAttackSpeed()

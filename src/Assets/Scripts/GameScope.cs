@@ -238,7 +238,7 @@ namespace Assets.Scripts
                         var villageHealthUpgradeStrategy = new VillageHealthUpgradeStrategy();
                         villageHealthUpgradeStrategy.InitCurrentValue();
 
-                        MoneyByKillKoef = 1;
+                        MoneyByKillKoef = StaticParams.MoneyByKillKoef;
 
                         var moneyByKillUpgrade = new MoneyByKillUpgradeStrategy();
                         moneyByKillUpgrade.InitCurrentValue();

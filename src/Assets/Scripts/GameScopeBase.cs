@@ -46,7 +46,7 @@ namespace Assets.Scripts
         /// <summary>
         /// Static, so the value is shared by every scene that derives from this class.
         /// </summary>
-        protected static Single TimeScale = 1.8f;
+        protected static Single TimeScale = StaticParams.FightTimeScale;
         protected Single MoneyByKillKoef;
         protected Boolean _needUpdateScore;
         protected Single KillScore;

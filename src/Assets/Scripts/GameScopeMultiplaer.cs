@@ -207,7 +207,7 @@ namespace Assets.Scripts
             villageHealthUpgradeStrategy.InitCurrentValue();
 			
             //Money By Kill
-            MoneyByKillKoef = 1f;
+            MoneyByKillKoef = StaticParams.MoneyByKillKoef;
 
             var moneyByKillUpgradeStrategy = new UnitUpgradeStrategies.CommonUpgradeStrategies.MoneyByKillUpgradeStrategy();
             moneyByKillUpgradeStrategy.InitCurrentValue();
