@@ -1,4 +1,4 @@
-// Stand-in for Unity's math types: Vector2, Vector3, Quaternion (kept as Euler angles), Color,
+// Stand-in for Unity's math types: Vector2, Vector3, Quaternion, Color,
 // Rect, Ray, Mathf and Random, with the members src/ and the host call.
 using System;
 using System.Globalization;
