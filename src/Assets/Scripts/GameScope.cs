@@ -570,7 +570,6 @@ namespace Assets.Scripts
                 // sent to the high-score board, so both see the scaled value.
                 _resultScore.KillScore = (int)(_resultScore.KillScore * 1.7);
 
-                _resultScore.LevelBonusScore = _resultScore.LevelBonusScore;
                 _resultScore.StarsCount = _isVictory ? (int)newDifficult : (int)Difficult.Undefined;
                 // Money and stars are saved before the panel is shown, so progress survives even
                 // if the panel fails.

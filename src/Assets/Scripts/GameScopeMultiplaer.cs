@@ -467,7 +467,6 @@ namespace Assets.Scripts
 
                 // Kill score is raised by 70 % before saving; for example, 100 kills score 170.
                 _resultScore.KillScore = (int) (_resultScore.KillScore * 1.7);
-                _resultScore.LevelBonusScore = _resultScore.LevelBonusScore;
 
                 // Earnings are added to the saved coin balance, not to the in-match coins.
                 Repository.Repository.SaveMoney(GetMoney() + _resultScore.GetSum());
